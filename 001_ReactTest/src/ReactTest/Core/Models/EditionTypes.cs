@@ -1,0 +1,9 @@
+namespace Misalio.Core.Models
+{
+    public enum EditionTypes
+    {
+        UsEdition,
+        InternationalEdition,
+        InstructorEdition,
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuaveRex
+{
+    public class Resource : _Microsoft.Android.Resource.Designer.ResourceConstant
+    {
+
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace CalroVio.Droid
+{
+	public class Resource : global::_Microsoft.Android.Resource.Designer.Resource
+	{
+
+	}
+}

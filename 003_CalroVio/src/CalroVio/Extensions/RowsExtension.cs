@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace Misalio {
+    /// <summary>
+    /// RowDefinition="{xf:Rows '100;4*,2*,4*;100, 80'}"
+    /// from top to bottom: 100px, 4 portion, 2 portion, 4 portion, 100px, 80px
+    /// </summary>
+    [ContentProperty(nameof(Source))]
+    public class RowsExtension : IMarkupExtension {
+        public string Source { get; set; }
+
+        public Object ProvideValue(IServiceProvider serviceProvider) {
+            var split			= Source.Split(';', ',', '/').Select(it => it.Trim()).ToList();
+            var columnCollection= new RowDefinitionCollection();
+
+            foreach(var item in split) {
+                if(item == "auto") {
+                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(0, GridUnitType.Auto) });
+                }else if(item == "*") {
+                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(1, GridUnitType.Star) });
+                }else if(item.EndsWith("*")) {
+                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(double.Parse(item.Replace("*", "")), GridUnitType.Star) });
+                }else {
+                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(double.Parse(item.Replace("*", "")), GridUnitType.Absolute) });
+                }
+            }
+
+            return columnCollection;
+        }
+    }
+
+}

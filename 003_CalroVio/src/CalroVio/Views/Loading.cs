@@ -1,0 +1,9 @@
+using Microsoft.Maui.Controls;
+
+namespace Misalio.Views {
+	public class Loading : ContentView {
+		public Loading() {
+			
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using Widgets.Core;
+using Widgets.Ext;
+
+using static Widgets.Ext.LayoutParamsUtils;
+using static Widgets.Core.ImmutableListExt;
+
+namespace CalroVio.NewPages
+{
+	/// <summary>
+	/// Меню снизу - сканер, корзинка с числом, персонажка.
+	/// </summary>
+	internal class BottomMenuWidget : OverflowWidget
+	{
+		public const float ContentHeight = 49;
+		int _cartCount;
+		readonly BorderWidget _red;
+		readonly TextWidget _count;
+		
+		public BottomMenuWidget(
+			ImageRepository imageRepository,
+			Services.IPlatformInfo platformInfo,
+			Action? action1, Action? action2, Action? action3)
+		{
+			var safeBottom = (float)platformInfo.SafeAreaInsetsBottom;
+			var back = new BorderWidget
+			{
+				// Радиус закругления на 6 больше, так как тень
+				FillColor = (255, 255, 255),
+				Radius = 6,
+				LayoutParams = new LayoutParams().WithBottom(-6),
+			};
+			var tab1 = CreateTabButton(imageRepository, action1, 
+				"tab_barcode_gray.png", "tab_barcode_blue.png");
+			var tab2 = CreateTabButton(imageRepository, action2, 
+				"tab_cart_gray.png", "tab_cart_blue.png");
+			var tab3 = CreateTabButton(imageRepository, action3, 
+				"tab_person_gray.png", "tab_person_blue2.png");
+			_red = new BorderWidget
+			{
+				FillColor = (220, 78, 65),
+				Radius = 7,
+				Padding = 1,
+				LayoutParams = new LayoutParams().WithSize(16,16).WithRight(0).WithTop(0),
+			};
+			_count = new TextWidget
+			{
+				TextColor = (255, 255, 255),
+				FontSize = 9,
+				Font = imageRepository.OpenSans600,
+				LayoutParams = new LayoutParams().WithSize(26,26).WithRight(-5).WithTop(-5),
+			};
+			tab2.Widgets = tab2.Widgets.Concat(new AWidget[]{
+				new OverflowWidget
+				{
+					LayoutParams = new LayoutParams().WithSize(32,32),
+					Widgets = (_red, _count),
+				}}).ToImmutableList();
+
+			var content = new HorizontalGridWidget
+			{
+				LayoutParams = new LayoutParams().WithHeight(ContentHeight).WithTop(0),
+				Widgets = (tab1, tab2, tab3),
+			};
+			LayoutParams = new LayoutParams().WithHeight(ContentHeight+safeBottom).WithBottom(0);
+			Widgets = (back, content);
+			
+			UpdateWidgets();
+		}
+
+		static OverflowWidget CreateTabButton(ImageRepository imageRepository, Action? action,
+			string icon1, string icon2)
+		{
+			// Вкладка без действия не кликабельна.
+			if (action == null)
+				return new OverflowWidget
+				{
+					Widgets = new ImageWidget
+					{
+						Image = imageRepository.GetImage(icon2),
+						LayoutParams = new LayoutParams().WithSize(28, 28),
+					},
+				};
+
+			return new OverflowWidget
+			{
+				Widgets = new ButtonWidget
+				{
+					Icon = imageRepository.GetImage(icon1),
+					IconSize = (28f, 28f),
+					ClickAction = action,
+				},
+			};
+		}
+
+		public int CartInfo
+		{
+			get => _cartCount;
+			set
+			{
+				_cartCount = value;
+				UpdateWidgets();
+			}
+		}
+		void UpdateWidgets()
+		{
+			if (_cartCount == 0)
+			{
+				_red.Visible = false;
+				return;
+			}
+
+			_red.Visible = true;
+			_count.Text = _cartCount.ToString();
+		}
+	}
+}

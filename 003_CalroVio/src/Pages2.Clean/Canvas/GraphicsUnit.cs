@@ -1,0 +1,6 @@
+namespace NORNERIO;
+
+public enum GraphicsUnit
+{
+   Pixel
+}

@@ -1,0 +1,73 @@
+using Android.Gms.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using Firebase.Messaging;
+
+namespace Services
+{
+    public class FirebasePushNotifications : IPushNotifications
+    {
+        private static readonly Logger Log = TorlaToLoggerBuilder.Get();
+        
+        private readonly AndroidActivityService _androidActivityService;
+        
+        private static string _token;
+        public string Token => _token;
+
+        private readonly BehaviorSubject<Dictionary<string, string>> _notification = new BehaviorSubject<Dictionary<string, string>>(null);
+        
+        public string ProviderName { get; } = "FirebaseMessaging";
+
+        public FirebasePushNotifications(AndroidActivityService androidActivityService)
+        {
+            _androidActivityService = androidActivityService;
+            Init();
+        }
+
+        public IObservable<Dictionary<string, string>> ObserveNotification(bool withLastStored)
+        {
+            if (withLastStored)
+                return _notification.Where(it => it != null);
+            return _notification.Skip(1);
+        }
+        
+        public async void Init()
+        {
+            await _androidActivityService.GetActivityAsync();
+            var firebaseRetryMs = 5000;
+            while (true)
+            {
+                try
+                {
+                    var x = await FirebaseMessaging.Instance.GetToken();
+                    var y = $"{x}";
+                    if (!string.IsNullOrEmpty(y))
+                    {
+                        SetToken(y);
+                        return;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e?.Message);
+                }
+                await System.Threading.Tasks.Task.Delay(firebaseRetryMs);
+                firebaseRetryMs += 5000;
+            }
+        }
+
+        public static void SetToken(string token)
+        {
+            Log.Info("token: " + token);
+            _token = token;
+        }
+
+        public bool CanRequestPermissions => false;
+
+        public void RequestPermissions()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Services
+{
+    public class GoogleHelperUserProfile
+    {
+        public string GoogleId;
+        public string Email;
+        public string FirstName;
+        public string LastName;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Widgets.DroidLib
+{
+    public class Resource : _Microsoft.Android.Resource.Designer.Resource
+    {
+	}
+}
