@@ -34,7 +34,7 @@ namespace Widgets.Ext {
             _itemsSource.AddRange(value);
 
             _containerWidget.Height = _itemsSource.Count * ItemHeight;
-            var ct = Cts.NewCts(ref _cts).Token;
+            var ct = Tasks.NewCts(ref _cts).Token;
 
             _containerWidget.Widgets = null;
             

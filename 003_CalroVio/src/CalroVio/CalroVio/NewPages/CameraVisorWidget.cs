@@ -31,8 +31,8 @@ internal class CameraVisorWidget : OverflowWidget {
 	public CameraVisorWidget(ImageRepository imageRepository, IPlatformInfo platformInfo) {
 		_platformInfo = platformInfo;
 		_camera = new CameraScannerWidget {
-			ScanMode = CameraScannerWidgetMode.FrameBitmap,
-			LayoutParams = new LayoutParams().WithTop(0).WithSize(platformInfo.ScreenWidth, platformInfo.ScreenHeight)
+			ScanMode = CameraScannerWidgetMode.BarcodeAndText,
+			LayoutParams = new LayoutParams().WithTop(0).WithSize((float)platformInfo.ScreenWidth, (float)platformInfo.ScreenHeight)
 		};
 		_camera.FrameValue.Add(OnBarcodeScanned);
 

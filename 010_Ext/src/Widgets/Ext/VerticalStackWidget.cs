@@ -1,0 +1,47 @@
+using Widgets.Core;
+
+namespace Widgets.Ext {
+    public partial class VerticalStackWidget : ContainerWidget {
+        public readonly BindableValue<float> SpacingValue = new BindableValue<float>(0);
+        public readonly BindableValue<Thickness> PaddingValue = new BindableValue<Thickness>(0);
+
+        public float Spacing {
+            get => SpacingValue.Value;
+            set => SpacingValue.Value = value;
+        }
+
+        public Thickness Padding {
+            get => PaddingValue.Value;
+            set => PaddingValue.Value = value;
+        }
+
+        private readonly LayouterByChildren _layouter;
+
+        public VerticalStackWidget() {
+            _layouter = new LayouterByChildren(this, LayoutInternal);
+
+            PaddingValue.Subscribe(_layouter.Layout);
+            SpacingValue.Subscribe(_layouter.Layout);
+        }
+
+        public void Layout() => _layouter.Layout();
+
+        private void LayoutInternal() {
+            var widgets = HorizontalGridWidget.Ordered(Widgets);
+
+            float currentTop = Padding.Top;
+
+            foreach (var i in widgets) {
+                currentTop += LayoutChild(i, currentTop, 0);
+                currentTop += Spacing;
+            }
+
+            Height = currentTop - Spacing + Padding.Bottom;
+            if (LayoutParams == null) {
+                LayoutParams = new LayoutParams();
+            }
+
+            LayoutParamsUtils.WithHeight(LayoutParams, Height);
+        }
+    }
+}
