@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using CalroVio.Pages;
 using Utils;
 using Widgets.Core;
 using Widgets.Ext;
@@ -18,6 +20,20 @@ namespace CalroVio.NewPages
 		/// Обработка аппаратной кнопки «назад». Возвращает true, если обработано.
 		/// </summary>
 		public virtual bool HardwareClose() => true;
+
+		public Task PreRunAsync(WidgetsHostPage page)
+		{
+			page.ContentWidget = Page;
+			page.BackPressedCommand = HardwareClose;
+			return Task.CompletedTask;
+		}
+
+		public Task PostRunAsync(WidgetsHostPage page)
+		{
+			page.BackPressedCommand = null;
+			page.ContentWidget = null;
+			return Task.CompletedTask;
+		}
 
 		public async void WithCheckInternet(Action action)
 		{

@@ -74,9 +74,20 @@ namespace Widgets.Core {
         public readonly BindableValue<bool> IsClosedValue = new BindableValue<bool>(false);
         public readonly Callback CloseCallback = new Callback();
 
+        public RootWidget() {
+            SizeValue.Changed += SizeContent;
+            ContentValue.Changed += SizeContent;
+        }
+
         public AWidget? Content {
             get => ContentValue.Value;
             set => ContentValue.Value = value;
+        }
+
+        /// <summary>The content fills the window.</summary>
+        private void SizeContent() {
+            if (Content != null)
+                Content.Size = Size;
         }
     }
 
