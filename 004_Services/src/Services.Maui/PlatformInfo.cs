@@ -151,5 +151,7 @@ namespace Services
             }
             return "Android Device";
         }
+        public string GetSystemName() => "Android";
+        public string GetAppInfo() => $"{GetSystemName()}|{GetDeviceName()}|{GetAppVersion()}";
     }
 }

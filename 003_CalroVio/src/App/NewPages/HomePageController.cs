@@ -3,7 +3,7 @@ using Misalio.Core;
 using Misalio.Core.Models;
 using Misalio.Core.Services;
 using Misalio.Model;
-using Misalio.Storyboards.MainStoryboardTemplate2;
+using static Misalio.Storyboards.MainStoryboardTemplate2;
 using Microsoft.Maui.Controls;
 using Services;
 using System;
@@ -237,7 +237,7 @@ namespace CalroVio.NewPages
                     else
                     {
                         bool readyForBuying = _cart.Items.Count == 0;
-                        CartItem2 cartItem = new(desc.ISBN13, 1, ConditionTypes.New, EditionTypes.Any, readyForBuying);
+                        CartItem2 cartItem = new(desc.ISBN13, 1, ConditionTypes.New, EditionTypes.UsEdition, readyForBuying);
 
                         var (price, error) = await cartItem.GetPriceAsync2(_bookInfoService);
                         if (error != null)

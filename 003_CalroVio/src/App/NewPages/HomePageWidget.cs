@@ -1,7 +1,5 @@
 using Misalio;
-using TorlaTo;
 using Microsoft.Maui.Controls.Compatibility;
-using MURP.Core.Protocol;
 using Services;
 using System;
 using System.Threading;

@@ -7,7 +7,6 @@ using Misalio.Messages;
 using Misalio.Model;
 using Misalio.Pages2;
 using Misalio.Pages2.Checkout;
-using Misalio.Widgets;
 using CalroVio;
 using CalroVio.NewPages;
 using CalroVio.Pages;
@@ -15,7 +14,7 @@ using Microsoft.Maui.Controls;
 using Services;
 using Utils;
 using MisalioDevice = Services.MisalioDevice;
-using Cfg = Misalio.Widgets.Cfg;
+using Cfg = Misalio.Cfg;
 
 
 namespace Misalio.Storyboards

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Misalio;
 using Misalio.Model;
-using Misalio.Storyboards.MainStoryboardTemplate2;
+using static Misalio.Storyboards.MainStoryboardTemplate2;
 using System.Threading.Tasks;
 using Widgets.Core;
 using Widgets.Ext;

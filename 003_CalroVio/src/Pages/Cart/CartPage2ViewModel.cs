@@ -259,7 +259,7 @@ namespace Misalio.Pages2
         }
 
         public List<string> ConditionList { get; } = new()
-            { ConditionTypes.Average.ToHumanString(), ConditionTypes.Good.ToHumanString(), ConditionTypes.New.ToHumanString() };
+            { ConditionTypes.Acceptable.ToHumanString(), ConditionTypes.Good.ToHumanString(), ConditionTypes.New.ToHumanString() };
 
         private async void OnChangeCondition(object obj)
         {

@@ -43,7 +43,7 @@ namespace Misalio.Pages2
 
         public bool IsGood => CartItem.Condition == ConditionTypes.Good;
         
-        public bool IsAverage => CartItem.Condition == ConditionTypes.Average;
+        public bool IsAverage => CartItem.Condition == ConditionTypes.Acceptable;
 
         public string ConditionText => CartItem.Condition.ToHumanString();
 
@@ -51,7 +51,7 @@ namespace Misalio.Pages2
         
         public bool IsInternationalEdition => CartItem.Edition == EditionTypes.InternationalEdition;
         
-        public bool IsInstructorEdition => CartItem.Edition == EditionTypes.InstructorsEdition;
+        public bool IsInstructorEdition => CartItem.Edition == EditionTypes.InstructorEdition;
 
         public Action Delete => OnDelete;
         public Action PrepareForDialog => OnPrepareForDialog;
@@ -154,7 +154,7 @@ namespace Misalio.Pages2
                     CartItem.Edition = EditionTypes.InternationalEdition;
                     break;
                 case "InstructorsEdition":
-                    CartItem.Edition = EditionTypes.InstructorsEdition;
+                    CartItem.Edition = EditionTypes.InstructorEdition;
                     break;
             }
         }

@@ -109,8 +109,8 @@ public class Cart : ICart
          if(isbn13 != null)
          {
             var quantity = dictionary.GetInt(nameof(CartItem2.Quantity), 1);
-            var condition = dictionary.GetEnum<ConditionTypes>(nameof(CartItem2.Condition), ConditionTypes.good);
-            var edition = dictionary.GetEnum<EditionTypes>(nameof(CartItem2.Edition), EditionTypes.national);
+            var condition = dictionary.GetEnum<ConditionTypes>(nameof(CartItem2.Condition), ConditionTypes.Good);
+            var edition = dictionary.GetEnum<EditionTypes>(nameof(CartItem2.Edition), EditionTypes.UsEdition);
             var firstInCart = dictionary.GetBool(nameof(CartItem2.FirstInCart), false);
             var item = new CartItem2(isbn13, quantity, condition, edition, firstInCart);
             result.Add(item);
@@ -121,7 +121,7 @@ public class Cart : ICart
 
    private List<CartItem2> LoadLegacyItems()
    {
-      var json = _cfg.CartItemsJson;
+      var json = _cfg.CartLegacyItemsJson;
       if(json == null)
       {
          return null;

@@ -10,11 +10,7 @@ internal class MauiAndroidPlatformInfo : IPlatformInfo
     {
         _other = other;
     }
-    public event Action? Changed
-    {
-        add => _other.Changed += value;
-        remove => _other.Changed -= value;
-    }
+    public IObservable<IPlatformInfo> Changed => _other.Changed;
     
     public double SafeAreaInsetsLeft => _other.SafeAreaInsetsRight;
     public double SafeAreaInsetsRight => _other.SafeAreaInsetsLeft;

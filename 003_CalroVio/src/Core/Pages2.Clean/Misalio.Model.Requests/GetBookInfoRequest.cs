@@ -34,9 +34,9 @@ internal class GetBookInfoRequest : IGetBookInfoRequest
    {
       return condition switch
       {
-         ConditionTypes.avg => _result.text.Average,
-         ConditionTypes.good => _result.text.Good,
-         ConditionTypes.new1 => _result.text.New,
+         ConditionTypes.Acceptable => _result.text.Average,
+         ConditionTypes.Good => _result.text.Good,
+         ConditionTypes.New => _result.text.New,
          _ => throw new ArgumentOutOfRangeException(nameof(condition), condition, null)
       };
    }

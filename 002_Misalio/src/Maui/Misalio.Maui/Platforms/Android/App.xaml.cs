@@ -1,4 +1,3 @@
-using TorlaTo;
 using Misalio.Views;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration;

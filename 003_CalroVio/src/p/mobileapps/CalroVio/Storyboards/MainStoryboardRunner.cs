@@ -1,10 +1,4 @@
-using Misalio.Core.Model;
-using Misalio.Presentation.Pages;
-using Misalio.Presentation.Pathways.Utils;
-using TorlaTo;
 using Misalio.Storyboards;
-using TorlaTo;
-using Solnotia.Fuel.Presentation.Pathways.Core;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Widgets;

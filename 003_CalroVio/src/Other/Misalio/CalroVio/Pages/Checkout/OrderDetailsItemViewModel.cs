@@ -36,17 +36,17 @@ namespace Misalio.Pages2.Checkout
 
         private static string GetDisplayText(ConditionTypes type) => type switch
         {
-            ConditionTypes.LikeNew => "Like New",
-            ConditionTypes.VeryGood => "Very Good",
+            ConditionTypes.New => "Like New",
+            ConditionTypes.Good => "Very Good",
             ConditionTypes.Acceptable => "Acceptable",
             _ => "Acceptable",
         };
 
         private static string GetDisplayText(EditionTypes edition) => edition switch
         {
-            EditionTypes.US => "U.S.",
-            EditionTypes.International => "International",
-            EditionTypes.Instructor => "Instructor",
+            EditionTypes.UsEdition => "U.S.",
+            EditionTypes.InternationalEdition => "International",
+            EditionTypes.InstructorEdition => "Instructor",
             _ => "",
         };
     }

@@ -1,0 +1,10 @@
+namespace Misalio;
+
+public class LoginResponse
+{
+   public class Result
+   {
+      public string userId;
+      public string token;
+   }
+}

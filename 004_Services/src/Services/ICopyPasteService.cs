@@ -1,0 +1,7 @@
+namespace Services
+{
+    public interface ICopyPasteService
+    {
+        string? Text { get; set; }
+    }
+}

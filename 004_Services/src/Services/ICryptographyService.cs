@@ -1,0 +1,11 @@
+namespace Services
+{
+    public interface ICryptographyService
+    {
+    }
+
+    public static class CryptographyExtension
+    {
+        public static ICryptographyService Service { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Services
+{
+    public interface IExternalAppService
+    {
+        void OpenBrowser(string uri);
+    }
+}

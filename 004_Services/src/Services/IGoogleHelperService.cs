@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Services
+{
+    public interface IGoogleHelperService
+    {
+        Task<GoogleHelperUserProfile> GetProfile();
+    }
+}

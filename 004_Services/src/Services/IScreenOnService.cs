@@ -1,0 +1,7 @@
+namespace Services
+{
+    public interface IScreenOnService
+    {
+        bool KeepScreenOn { get; set; }
+    }
+}

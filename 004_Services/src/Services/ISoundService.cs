@@ -1,0 +1,7 @@
+namespace Services
+{
+    public interface ISoundService
+    {
+        void PlaySound(string name);
+    }
+}

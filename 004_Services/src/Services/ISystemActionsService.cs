@@ -1,0 +1,9 @@
+namespace Services
+{
+    public interface ISystemActionsService
+    {
+        void Quit();
+        void OpenSystemSettingsApp();
+        void ClearCookies();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Services
+{
+    public interface IVibrateService
+    {
+        void CompleteSuccess();
+    }
+}
