@@ -88,5 +88,6 @@ public class TorlaToContainer
         Cart = new Cart(Config);
 
         ImageRepository = imageRepository;
+        ImageCacheUtils.Loader = imageRepository.LoadImageAsync;
     }
 }

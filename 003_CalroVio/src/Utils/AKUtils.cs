@@ -1,0 +1,6 @@
+namespace Utils;
+
+public static class AKUtils
+{
+    public static void Trace(string message) => System.Diagnostics.Trace.WriteLine(message);
+}
