@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace Microsoft.Maui.Controls;
@@ -70,6 +71,11 @@ public sealed class BindableProperty
         if (type == typeof(string))
         {
             value = value.ToString();
+            return true;
+        }
+        if (type.GetMethod("op_Implicit", BindingFlags.Public | BindingFlags.Static, new[] { value.GetType() }) is { } cast && cast.ReturnType == type)
+        {
+            value = cast.Invoke(null, new[] { value });
             return true;
         }
         var target = Nullable.GetUnderlyingType(type) ?? type;

@@ -56,9 +56,31 @@ public class Entry : InputView
     }
 }
 
-public class Image : View { }
+public class Image : View
+{
+    public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(Image));
 
-public abstract class ImageSource : Element { }
+    public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
+}
+
+public abstract class ImageSource : Element
+{
+    public static ImageSource FromFile(string file) => new FileImageSource { File = file };
+    public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
+
+    public static implicit operator ImageSource(string source) =>
+        Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
+}
+
+public sealed class FileImageSource : ImageSource
+{
+    public string File { get; set; }
+}
+
+public sealed class UriImageSource : ImageSource
+{
+    public Uri Uri { get; set; }
+}
 
 public class BoxView : View
 {

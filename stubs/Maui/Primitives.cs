@@ -55,6 +55,8 @@ public class Keyboard
 
     public static Keyboard Default { get; } = new Keyboard(nameof(Default));
     public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
+    public static Keyboard Email { get; } = new Keyboard(nameof(Email));
+    public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
     public override string ToString() => _name;
 }
 

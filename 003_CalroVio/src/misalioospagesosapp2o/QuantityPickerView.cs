@@ -6,6 +6,7 @@ using Misalio.Pages2;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using Services;
 using Utils;
 using Command = Microsoft.Maui.Controls.Command;
 

@@ -1,3 +1,5 @@
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 using Services;
 using System.Reactive.Disposables;
 using Utils;
