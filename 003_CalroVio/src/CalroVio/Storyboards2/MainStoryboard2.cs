@@ -201,7 +201,7 @@ namespace Misalio.Storyboards
                     "Transactions History",
                     _servicesContainer,
                     url: autorizeWebUrl,
-                    popupControler: reviewExtensionController),
+                    extension: reviewExtensionController),
                 c => c.RunAsync(state.CompleteWithClose));
         }
 
@@ -289,7 +289,7 @@ namespace Misalio.Storyboards
             var popupContainer = new WebPageController(
                 "Conditions guide",
                 _servicesContainer,
-                htmlContent: ImageUtils.GetText("condition_info.html"));
+                html: ImageUtils.GetText("condition_info.html"));
 
             await ShowPageAsync(popupContainer, c => c.RunAsync(state.CompleteWithClose));
         }
@@ -409,9 +409,9 @@ namespace Misalio.Storyboards
                     bookInfoService: _bookInfoService,
                     sessionManager: _sessionManager,
                     tracker: _eventTracker,
-                    closeAction: () => state.CompleteWithClose(),
-                    openLogin: () => state.CompleteWithClose(),
-                    registrationCompleted: session => state.CompleteWithRegistrationCompleted(session),
+                    close: () => state.CompleteWithClose(),
+                    login: () => state.CompleteWithClose(),
+                    registrationComplete: session => state.CompleteWithRegistrationCompleted(session),
                     showLastStepEarn: showLastStepEarn),
                 () => new RegistrationLogin2Page(_platformInfo));
         }
@@ -682,7 +682,7 @@ namespace Misalio.Storyboards
                     "Transactions History",
                     _servicesContainer,
                     url: autorizeWebUrl,
-                    popupControler: popupController),
+                    extension: popupController),
                 c => c.RunAsync(state.CompleteWithClose));
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Misalio;
 using Misalio.Model;
+using Services;
 using static Misalio.Storyboards.MainStoryboardTemplate2;
 using System.Threading.Tasks;
 using Widgets.Core;

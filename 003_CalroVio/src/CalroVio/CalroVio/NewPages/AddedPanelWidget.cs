@@ -39,7 +39,7 @@ internal class AddedPanelWidget : OverflowWidget {
 				.WithTop(13),
 		};
 
-		var titleMaxHeight = imageRepository.Normal.MeasureText("Wbd\nqp", 16).Height;  // Used to determine the height of two lines
+		var titleMaxHeight = imageRepository.Normal.MeasureText("Wbd\nqp", 16).height;  // Used to determine the height of two lines
 
 		_title = new() {
 			TextColor = TextColor1,

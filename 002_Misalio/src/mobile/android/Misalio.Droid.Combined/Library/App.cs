@@ -1,3 +1,4 @@
+using Microsoft.Maui.Controls;
 using Misalio;
 using Misalio.Storyboards;
 

@@ -1,6 +1,7 @@
 using Misalio.Storyboards;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using Services;
 using Widgets;
 using Widgets.Camera;
 using static Misalio.Storyboards.MainStoryboard2;
@@ -55,7 +56,9 @@ public class MainStoryboardRunner
       var cts = new CancellationTokenSource();
       services.BookInfo.Start(cts.Token);
 
-      await _storyboard.RunFromStart(CancellationToken.None);
+      var run = _storyboard.RunFromStart(CancellationToken.None);
+      using (services.PushNotifications.ObserveNotification(true).Subscribe(_storyboard.OnNotification))
+        await run;
 
       cts.Cancel();
       cts.Dispose();
