@@ -312,12 +312,15 @@ public abstract class ViewGroup : View, IViewParent
     public View? GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
 
     // Appended last (drawn and touched on top); gets the default layout parameters if it has none.
-    public virtual void AddView(View? child)
+    public virtual void AddView(View? child) => AddView(child, -1);
+
+    // At index (-1: appended last).
+    public virtual void AddView(View? child, int index)
     {
         ArgumentNullException.ThrowIfNull(child);
         if (child.Parent != null)
             throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
-        _children.Add(child);
+        _children.Insert(index < 0 ? _children.Count : index, child);
         child.Parent = this;
         if (child.LayoutParameters == null)
             child.LayoutParameters = GenerateDefaultLayoutParams();

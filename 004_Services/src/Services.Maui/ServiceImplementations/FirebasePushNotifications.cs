@@ -14,6 +14,7 @@ namespace Services
         private readonly AndroidActivityService _androidActivityService;
         
         private static string _token;
+        private static FirebasePushNotifications _current;
         public string Token => _token;
 
         private readonly BehaviorSubject<Dictionary<string, string>> _notification = new BehaviorSubject<Dictionary<string, string>>(null);
@@ -23,6 +24,7 @@ namespace Services
         public FirebasePushNotifications(AndroidActivityService androidActivityService)
         {
             _androidActivityService = androidActivityService;
+            _current = this;
             Init();
         }
 
@@ -62,6 +64,11 @@ namespace Services
         {
             Log.Info("token: " + token);
             _token = token;
+        }
+
+        public static void OnNotification(Dictionary<string, string> data)
+        {
+            _current?._notification.OnNext(data);
         }
 
         public bool CanRequestPermissions => false;

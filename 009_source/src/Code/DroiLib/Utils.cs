@@ -35,7 +35,7 @@ namespace Widgets.Droid {
       return ret;
     }
 
-    internal static void ReturnViewChildren(this ViewFactory factory, FrameLayout view) {
+    internal static void ReturnViewChildren(this FrameLayout view, ViewFactory factory) {
       List<global::Android.Views.View> views = new();
       for(int i = 0; i < view.ChildCount; i++) {
         views.Add(view.GetChildAt(i));
@@ -54,5 +54,7 @@ namespace Widgets.Droid {
       disposables.Add(widget.SizeValue.Subscribe(() => view.ApplyPosition(view.Widget, factory)));
       disposables.Add(widget.VisibleValue.Subscribe(v => view.AndroidView.Visibility = v ? global::Android.Views.ViewStates.Visible : global::Android.Views.ViewStates.Invisible));
     }
+
+    public static void BasicSubscriptions<TView>(this TView view, AWidget widget, ViewFactory factory, Utils.CompositeDisposable disposables) where TView: global::Android.Views.View, IWidgetView => widget.BasicSubscriptions(view, factory, disposables);
   }
 }

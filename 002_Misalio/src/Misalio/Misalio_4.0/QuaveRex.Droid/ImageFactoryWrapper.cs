@@ -6,9 +6,9 @@ namespace QuaveRex;
 
 public class ImageFactoryWrapper : IImageFactory
 {
-    private readonly AndroidAppLifecycleService _lifecycleService;
+    private readonly AndroidActivityService _lifecycleService;
 
-    public ImageFactoryWrapper(AndroidAppLifecycleService lifecycleService)
+    public ImageFactoryWrapper(AndroidActivityService lifecycleService)
     {
         _lifecycleService = lifecycleService;
     }

@@ -58,7 +58,7 @@ public class MainActivity : MauiAppCompatActivity
 
         base.OnCreate(savedInstanceState);
         
-        AndroidAppLifecycleService.Instance.OnCreate(this, savedInstanceState);
+        AndroidActivityService.Instance.OnCreate(this, savedInstanceState);
 
         FixPaddingAndroidFeature.Instance.Window = this.Window;
         RequestedOrientation = ScreenOrientation.Portrait;
@@ -92,30 +92,30 @@ public class MainActivity : MauiAppCompatActivity
     protected override void OnPause()
     {
         base.OnPause();
-        AndroidAppLifecycleService.Instance.OnPause(this);
+        AndroidActivityService.Instance.OnPause(this);
     }
 
     protected override void OnResume()
     {
         base.OnResume();
-        AndroidAppLifecycleService.Instance.OnResume(this);
+        AndroidActivityService.Instance.OnResume(this);
     }
 
     public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
     {
-        AndroidAppLifecycleService.Instance.OnRequestPermissionsResult(this, requestCode, permissions, grantResults);
+        AndroidActivityService.Instance.OnRequestPermissionsResult(this, requestCode, permissions, grantResults);
         base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
     }
 
     protected override void OnActivityResult(int requestCode, Result resultCode, Intent? data)
     {
-        AndroidAppLifecycleService.Instance.OnActivityResult(this, requestCode, resultCode, data);
+        AndroidActivityService.Instance.OnActivityResult(this, requestCode, resultCode, data);
         base.OnActivityResult(requestCode, resultCode, data);
     }
 
     protected override void OnNewIntent(Intent? intent)
     {
-        AndroidAppLifecycleService.Instance.OnNewIntent(this, intent);
+        AndroidActivityService.Instance.OnNewIntent(this, intent);
         base.OnNewIntent(intent);
     }
 }

@@ -43,8 +43,8 @@ namespace Widgets.Droid
             _textView.SetTextSize(Android.Util.ComplexUnitType.Px, size * _density);
             _textView.SetTypeface(Typeface, Android.Graphics.TypefaceStyle.Normal);
 
-            var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, View.MeasureSpecMode.Unspecified);
-            var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, View.MeasureSpecMode.Unspecified);
+            var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, Android.Views.MeasureSpecMode.Unspecified);
+            var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, Android.Views.MeasureSpecMode.Unspecified);
             _textView.Measure(widthSpec, heightSpec);
             return (_fontScale * _textView.MeasuredWidth / _density, _fontScale * _textView.MeasuredHeight / _density);
         }

@@ -1,0 +1,6 @@
+namespace Services
+{
+    public class CryptographyService : ICryptographyService
+    {
+    }
+}
