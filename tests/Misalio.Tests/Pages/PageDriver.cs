@@ -84,7 +84,13 @@ namespace Misalio.Tests.Pages {
             return Task.CompletedTask;
         }
 
-        public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) => throw new NotSupportedException();
+        // What the person presses on a question: accept or cancel.
+        public bool Accept;
+
+        public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) {
+            Messages.Add(title + ": " + message);
+            return Task.FromResult(Accept);
+        }
     }
 
     public class PhoneInsets : IPlatformInfo {
