@@ -12,6 +12,7 @@ using Misalio.Misalio.Model.Requests;
 using Misalio.Resources;
 using Misalio.Tests.Core;
 using Misalio.Tests.Pages;
+using Misalio.Views;
 using QuaveRex;
 using Services;
 using Widgets.Camera;
@@ -41,16 +42,25 @@ namespace Misalio.Tests.App {
 
         protected Page Page => Application.MainPage;
 
+
         protected AWidget Widget => ((WidgetsHostPage)Application.MainPage).ContentWidget;
 
         protected async Task<T> Shown<T>() where T : class {
             T? found = null;
-            await Until(() => (found = (Application.MainPage is WidgetsHostPage host ? host.ContentWidget : (object)Application.MainPage) as T) != null);
+            try {
+                await Until(() => (found = (Application.MainPage is WidgetsHostPage host ? host.ContentWidget : (object)Application.MainPage) as T) != null
+                    && (found is not Page page || page.BindingContext != null));
+                // The storyboard hands a page its view model on its own thread: let it bind.
+                await Task.Delay(100);
+            }
+            catch (TimeoutException) {
+                throw new TimeoutException($"{typeof(T).Name} is not shown but {Application.MainPage}; alerts: " + string.Join(" | ", Alert.Messages));
+            }
             return found!;
         }
 
         // The widgets a person sees, parents first.
-        protected static IEnumerable<AWidget> Widgets(AWidget widget) => !widget.Visible ? Enumerable.Empty<AWidget>() : widget switch {
+        protected static IEnumerable<AWidget> Widgets(AWidget? widget) => widget?.Visible != true ? Enumerable.Empty<AWidget>() : widget switch {
             ContainerWidget container => container.Widgets.SelectMany(Widgets).Prepend(widget),
             ScrollWidget scroll when scroll.Content != null => Widgets(scroll.Content).Prepend(widget),
             _ => new[] { widget },
@@ -63,8 +73,9 @@ namespace Misalio.Tests.App {
             foreach (var it in widget.Gestures.ToList()) it.OnEvent(new FingerUpEvent(1, 1, 0));
         }
 
-        // Taps the innermost widget that reacts to a tap and shows the text.
-        protected void Tap(string text) => Tap(Widgets(Widget).Last(it => it.Gestures.Count > 0 && Widgets(it).OfType<TextWidget>().Any(t => t.Text == text)));
+        // Taps where the text is: the innermost widget around it that reacts to a tap.
+        protected void Tap(string text) => Tap(Widgets(Widget).Where(it => Widgets(it).OfType<TextWidget>().Any(t => t.Text == text)).Reverse()
+            .Select(it => Widgets(it).LastOrDefault(w => w.Gestures.Count > 0)).First(it => it != null)!);
 
         protected void TapIcon(string image) => Tap(Widgets(Widget).OfType<ButtonWidget>().Last(it => it.Icon == Container.ImageRepository.GetImage(image)));
 

@@ -1,0 +1,44 @@
+using System.Linq;
+using System.Threading.Tasks;
+using CalroVio.NewPages;
+using Widgets.Core;
+using Xunit;
+
+namespace Misalio.Tests.App {
+    [Collection("MisalioServer")]
+    public class AccountTests : AppDriver {
+        [Fact]
+        public async Task AccountPageItemsReviewPromptAndSignOut() {
+            await SignedIn();
+            new ReviewFeatureController(Cfg, Tracker).AllowReview();
+            await StartAtHome();
+            TapIcon("tab_person_gray.png");
+            await Showing("Sign out");
+            Assert.Contains($"Version [{MisalioApi.Host}] 1.0", Texts());
+
+            foreach (var (item, page) in new[] { ("FAQ", "UserGuide"), ("Contact us", "ContactUs"), ("Terms & conditions", "TermsAndConditions"), ("Privacy policy", "PrivacyPolicy") }) {
+                Tap(item);
+                var web = await Shown<WebPageWidget>();
+                Assert.Contains($"type={page}&", web.Url);
+                Page.SendBackButtonPressed();
+                await Showing("Sign out");
+            }
+
+            Tap("Change password");
+            Assert.Contains("change_password", Device.Opened.Last());
+
+            Tap("Transaction history");
+            await Showing("Enjoying our App?");
+            Tap(Widgets(Widget).OfType<ButtonWidget>().Last(it => it.Icon == Container.ImageRepository.GetImage("ui2.rate_star_grey.png")));
+            Tap("Submit");
+            await Until(() => Device.Opened.Last() == "market://details?id=com.misalio.misalio");
+            await Showing("Sign out");
+
+            Tap("Sign out");
+            await Showing("Sign in");
+            Assert.Null(new SessionManager(Storage).CurrentSession);
+            Page.SendBackButtonPressed();
+            await Shown<HomePageWidget>();
+        }
+    }
+}
