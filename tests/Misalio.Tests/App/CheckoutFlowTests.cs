@@ -20,6 +20,10 @@ namespace Misalio.Tests.App {
 
             var cart = await Shown<CartPage2>();
             await Until(() => Tree(cart).OfType<Label>().Any(it => it.Text == "Effective Java"));
+            Tap(cart, "Condition guide");
+            Assert.Contains("<h2>Like New</h2>", (await Shown<WebPageWidget>()).Html);
+            Page.SendBackButtonPressed();
+            cart = await Shown<CartPage2>();
             Press(cart, "Checkout");
 
             var login = await Shown<LoginPage2>();
