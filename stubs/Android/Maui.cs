@@ -1,4 +1,5 @@
-// Stand-in for AndroidX.AppCompat and MAUI's Android side (MauiAppCompatActivity, MauiApplication, MauiApp, ViewHandler): no MAUI window is created.
+// Stand-in for AndroidX.AppCompat and MAUI's Android side (MauiAppCompatActivity, MauiApplication, MauiApp, ViewHandler): the activity shows the
+// application's MainPage through the registered handlers; nothing else of a MAUI window is made.
 using System;
 using System.Collections.Generic;
 
@@ -28,7 +29,49 @@ namespace Microsoft.Maui
     using Android.Runtime;
     using Microsoft.Maui.Hosting;
 
-    public class MauiAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity { }
+    // From OnCreate on, shows Application.Current.MainPage as its content view, as MAUI's window does: a ContentPage
+    // whose Content has a registered handler is shown by that handler's platform view; any other page shows nothing.
+    // The back key goes to that page.
+    public class MauiAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
+    {
+        private IElementHandler? _handler;
+
+        protected override void OnCreate(Android.OS.Bundle? savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (Microsoft.Maui.Controls.Application.Current is not { } app)
+                return;
+            app.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(app.MainPage))
+                    RunOnUiThread(() => Show(app.MainPage));
+            };
+            Show(app.MainPage);
+        }
+
+        private void Show(Microsoft.Maui.Controls.Page? page)
+        {
+            _handler?.DisconnectHandler();
+            _handler = null;
+            var services = MauiApplication.Current?.Services;
+            if (page is Microsoft.Maui.Controls.ContentPage { Content: { } content }
+                && services?.GetService(typeof(IMauiHandlersFactory)) is IMauiHandlersFactory factory
+                && factory.GetHandler(content.GetType()) is { } handler)
+            {
+                handler.SetMauiContext(new MauiContext(services, this));
+                handler.SetVirtualView(content);
+                _handler = handler;
+            }
+            SetContentView(_handler?.PlatformView as Android.Views.View);
+        }
+
+        // The activity finishes when the page leaves the back key to it.
+        public override void OnBackPressed()
+        {
+            if (Microsoft.Maui.Controls.Application.Current?.MainPage?.SendBackButtonPressed() != true)
+                base.OnBackPressed();
+        }
+    }
 
     public abstract class MauiApplication : Android.App.Application
     {

@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Threading.Tasks;
 using CalroVio.NewPages;
+using Misalio.Pages2;
+using Misalio.Views;
+using Widgets.Browser;
 using Widgets.Core;
 using Xunit;
 
@@ -39,6 +42,25 @@ namespace Misalio.Tests.App {
             Assert.Null(new SessionManager(Storage).CurrentSession);
             Page.SendBackButtonPressed();
             await Shown<HomePageWidget>();
+        }
+
+        [Fact]
+        public async Task FacebookWebPagesRedirectWithUserAndTokenSignsIn() {
+            await MisalioApi.Register(Email, "secret", null);
+            var login = await MisalioApi.Login(Email, "secret");
+            Cfg.FirstRun = false;
+            Start(facebookApp: false);
+            await Shown<HomePageWidget>();
+            TapIcon("tab_person_gray.png");
+            await Showing("Sign in");
+            Tap("Sign in");
+
+            var page = await Shown<LoginPage2>();
+            Find<ButtonSecondary>(page, it => it.Text == "Sign in with Facebook").Command.Execute(null);
+            var browser = Widgets(await Shown<WebPageWidget>()).OfType<BrowserWidget>().Single();
+            browser.CanNavigateToValue.Value($"https://{MisalioApi.Host}/api/user/token/retrieve?user={login.userId}&token={login.token}");
+            await Showing("Sign out");
+            Assert.Equal(login.token, new SessionManager(Storage).CurrentSession!.Token);
         }
     }
 }

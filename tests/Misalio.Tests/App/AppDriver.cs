@@ -26,10 +26,11 @@ namespace Misalio.Tests.App {
         protected QuaveRex.App Application = null!;
         protected TorlaToContainer Container = null!;
 
-        protected TorlaToContainer Start() {
+        // facebookApp: whether the phone has Facebook's app to sign in with.
+        protected TorlaToContainer Start(bool facebookApp = true) {
             var images = new ImageRepository(new Pictures(), typeof(MisalioResourceAssemblyType).Assembly);
             var container = new TorlaToContainer(Alert, new CompositeAnalyticsService(), Device, Device, new MisalioApiService(), Device,
-                Device, Device, Device, Device, Device, Phone, Device, Device, Device, Storage, Device, Device, images);
+                Device, Device, Device, facebookApp ? Device : null!, Device, Phone, Device, Device, Device, Storage, Device, Device, images);
             Application = new QuaveRex.App(container);
             return Container = container;
         }

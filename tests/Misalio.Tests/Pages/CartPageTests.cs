@@ -35,7 +35,7 @@ namespace Misalio.Tests.Pages {
             quantityDialog.SelectItemAndHideCommand.Execute("4");
             await Until(() => vm.TotalPrice == 3 * 18.5 + 9.25 + 15);
             Assert.Equal(new[] { "0 (Delete)", "1", "2", "3", "4", "5" }, quantityDialog.Items);
-            Assert.Equal("4", quantity.Text);
+            await Until(() => quantity.Text == "4");
 
             Find<PickerMiniButton>(Book(page, "9780132350884"), it => true).ShowDialogCommand.Execute(null);
             Find<PickerDialog>(page, it => it.Title == "Condition" && it.IsVisible).SelectItemAndHideCommand.Execute("Acceptable");

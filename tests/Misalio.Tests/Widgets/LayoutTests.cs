@@ -94,8 +94,8 @@ namespace Misalio.Tests.Widgets {
             gesture.OnEvent(new FingerDownEvent(10, 10, 0));
             gesture.OnEvent(new FingerMoveEvent(20, 10, 0));
             gesture.OnEvent(new FingerUpEvent(20, 10, 0));
-            await Task.Delay(100);
-            Assert.Equal(-200f, host.X);
+            await WaitFor(() => host.X == -200f);
+            Assert.Equal((-200f, 2), (host.X, pager.PageIndexValue.Value));
         }
 
         [Fact]

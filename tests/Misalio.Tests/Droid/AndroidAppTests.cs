@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using CalroVio.NewPages;
+using Firebase.Messaging;
+using Microsoft.Maui;
+using Misalio.Pages2;
+using Misalio.Storyboards;
+using PhoneCamera;
+using Services;
+using Widgets.Droid;
+using Widgets.Maui.Controls;
+using Xunit;
+
+namespace Misalio.Tests.Droid {
+    public class AndroidAppTests : DroidDriver {
+        [Fact]
+        public async Task TheStartMakesTheServicesTheAppAndItsFirstPage() {
+            Start();
+            Assert.IsType<QuaveRex.App>(Microsoft.Maui.Controls.Application.Current);
+            var handlers = (IMauiHandlersFactory)Application.Services!.GetService(typeof(IMauiHandlersFactory))!;
+            Assert.IsType<WidgetsHostControlHandler>(handlers.GetHandler(typeof(WidgetsHostControl)));
+            Assert.Same(Activity, AndroidActivityService.Instance.Activity);
+            Assert.Equal(MisalioDevice.PlatformId.GooglePlay, MisalioDevice.RuntimePlatform);
+            await Until(() => Widget is TutorialPageWidget or HomePageWidget);
+            var content = (FrameLayout)Activity.Window!.FindViewById(Android.Resource.Id.Content)!;
+            Assert.Same(Widget, Assert.IsType<RootWidgetView>(content.GetChildAt(0)).Widget.Content);
+        }
+
+        [Fact]
+        public async Task TappingTheAccountTabOnHomeOpensTheAccountPage() {
+            await Home();
+            TapAccountTab();
+            await Shown<MyAccountPageWidget>();
+            await Showing("My account", "FAQ");
+        }
+
+        [Fact]
+        public async Task AnIsbnTypedInTheFieldIsQuoted() {
+            await Home();
+            Tap(view => view is EditText);
+            Activity.DispatchKeyEvent(new KeyEvent(0, "9780132350884", 0, KeyEventFlags.SoftKeyboard));
+            await Showing("Clean Code", "$15.00");
+        }
+
+        [Fact]
+        public async Task ABarcodeTheCameraSeesIsQuoted() {
+            await Home();
+            Assert.True(ScannerCamera.DeliverFrame(new ScannerFrame(1280, 720, 90, new[] { "9780134685991" }, new string[0])));
+            await Showing("Effective Java", "$24.00");
+        }
+
+        [Fact]
+        public async Task TheStorageKeepsWhatTheAppWroteForANewStorage() {
+            var runs = new Cfg(new Storage()).RunNumber;
+            await Home();
+            Assert.Equal(runs + 1, new Cfg(new Storage()).RunNumber);
+        }
+
+        [Fact]
+        public async Task YesOnTheExitQuestionLeavesTheApp() {
+            await Home();
+            Activity.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
+            await Until(() => AlertDialog.LastShown is { IsShowing: true } dialog && ((TextView)dialog.FindViewById(Android.Resource.Id.Message)!).Text == "Do you want to exit?");
+            AlertDialog.LastShown!.GetButton((int)DialogButtonType.Positive)!.PerformClick();
+            Assert.True(Activity.IsFinishing);
+        }
+
+        [Fact]
+        public async Task AReviewPushOpensTheReviewPage() {
+            await Home();
+            FirebaseMessagingService.DeliverMessage(new RemoteMessage.Builder("me").AddData("push_notification_action", "open_review").Build());
+            await Shown<ReviewPageWidget>();
+        }
+    }
+}
