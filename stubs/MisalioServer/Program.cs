@@ -1,6 +1,6 @@
 // Stands in for the Misalio web API (https://store.example) that MisalioApi calls: quotes and demand levels are
 // computed from books.json; users, sessions, profiles, push ids, bonus codes and orders live in memory.
-// Errors answer {"error":{"message":...}} with a 4xx status. Start: dotnet run --project stubs/MisalioServer -- --urls http://127.0.0.1:5080
+// Errors answer {"error":{"message":...}} with a 4xx status. Start: dotnet run --project stubs/MisalioServer --urls http://127.0.0.1:5080
 using System.Net;
 using System.Text.Json;
 
