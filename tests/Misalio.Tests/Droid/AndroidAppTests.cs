@@ -40,6 +40,20 @@ namespace Misalio.Tests.Droid {
         }
 
         [Fact]
+        public async Task SignOutOnTheAccountPageOfASignedInUser() {
+            var email = Guid.NewGuid().ToString("N") + "@mail.example";
+            await MisalioApi.Register(email, "secret", null);
+            var login = await MisalioApi.Login(email, "secret");
+            await new SessionManager(new Storage()).UpdateSessionAsync(login.userId, login.token);
+            await Home();
+            TapAccountTab();
+            await Showing("Sign out");
+            await Until(() => !Texts().Contains("LOADING"));
+            Tap("Sign out");
+            await Showing("Sign in");
+        }
+
+        [Fact]
         public async Task AnIsbnTypedInTheFieldIsQuoted() {
             await Home();
             Tap(view => view is EditText);

@@ -36,12 +36,13 @@ namespace Widgets.Ext {
                 currentTop += Spacing;
             }
 
-            Height = currentTop - Spacing + Padding.Bottom;
+            var height = currentTop - Spacing + Padding.Bottom;
             if (LayoutParams == null) {
                 LayoutParams = new LayoutParams();
             }
 
-            LayoutParamsUtils.WithHeight(LayoutParams, Height);
+            LayoutParamsUtils.WithHeight(LayoutParams, height);
+            Height = height;
         }
     }
 }
