@@ -12,8 +12,12 @@ public static class ScannerCamera
 
     public static void Start(Action<ScannerFrame> onFrame) => s_onFrame = onFrame;
 
-    // The torch goes off with the camera.
-    public static void Stop() => (s_onFrame, Torch) = (null, false);
+    // Stops the camera while it still hands its frames to onFrame; the torch goes off with it.
+    public static void Stop(Action<ScannerFrame> onFrame)
+    {
+        if (s_onFrame == onFrame)
+            (s_onFrame, Torch) = (null, false);
+    }
 
     // Stand-in: the camera sees this frame; the running camera's app gets it. False when the camera is not running.
     public static bool DeliverFrame(ScannerFrame frame)

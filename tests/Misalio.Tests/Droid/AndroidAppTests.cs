@@ -6,6 +6,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using CalroVio.NewPages;
+using CalroVio.Pages;
 using Firebase.Messaging;
 using Microsoft.Maui;
 using Misalio.Pages2;
@@ -66,6 +67,21 @@ namespace Misalio.Tests.Droid {
             await Home();
             Assert.True(ScannerCamera.DeliverFrame(new ScannerFrame(1280, 720, 90, new[] { "9780134685991" }, new string[0])));
             await Showing("Effective Java", "$24.00");
+        }
+
+        [Fact]
+        public async Task ABarcodeIsQuotedOnTheHomePromoPushesLeadTo() {
+            await Home();
+            // Firebase hands pushes on on its own threads; each shows a new Home page, and the one before is let go, often after the new one has started the camera.
+            for (var i = 0; i < 5; i++) {
+                var home = (WidgetsHostPage)Page;
+                await Task.Run(() => FirebaseMessagingService.DeliverMessage(new RemoteMessage.Builder("me").AddData("push_notification_action", "apply_promo").AddData("promo_code", "SPRING10").Build()));
+                await Until(() => home.ContentWidget == null);
+                await Shown<HomePageWidget>();
+                Assert.True(ScannerCamera.IsRunning);
+            }
+            Assert.True(ScannerCamera.DeliverFrame(new ScannerFrame(1280, 720, 90, new[] { "9780262033848" }, new string[0])));
+            await Showing("Introduction to Algorithms", "$41.00");
         }
 
         [Fact]

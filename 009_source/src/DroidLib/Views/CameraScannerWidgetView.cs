@@ -32,7 +32,7 @@ class CameraScannerWidgetView : FrameLayout, IWidgetView {
         widget.BasicSubscriptions(this, _factory, _disposables);
         widget.VisibleValue.Subscribe(OnCameraChanged, _disposables);
         widget.TorchValue.Subscribe(OnCameraChanged, _disposables);
-        _disposables.Add(ScannerCamera.Stop);
+        _disposables.Add(() => ScannerCamera.Stop(OnFrame));
     }
 
     void OnCameraChanged() {
@@ -40,7 +40,7 @@ class CameraScannerWidgetView : FrameLayout, IWidgetView {
             ScannerCamera.Start(OnFrame);
             ScannerCamera.Torch = widget.Torch;
         } else {
-            ScannerCamera.Stop();
+            ScannerCamera.Stop(OnFrame);
         }
     }
 
