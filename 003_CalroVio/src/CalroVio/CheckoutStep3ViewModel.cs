@@ -135,7 +135,7 @@ class CheckoutStep3ViewModel : NotifyPropertyChanged
             Loading = true;
             var bonus = await MisalioApi.ApplyBonusCode(_session, code);
             BonusDescription = bonus.description;
-            BonusCode = bonus.code;
+            BonusCode = _cfg.SharedBonusCode = bonus.code;
         }
         catch (Exception ex)
         {

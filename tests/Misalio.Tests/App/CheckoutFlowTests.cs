@@ -3,7 +3,10 @@ using System.Threading.Tasks;
 using CalroVio.NewPages;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
+using Misalio.Core.Models;
+using Misalio.Model;
 using Misalio.Pages2;
+using Misalio.Pages2.Checkout;
 using Misalio.Views;
 using Xunit;
 
@@ -53,6 +56,41 @@ namespace Misalio.Tests.App {
             Assert.Empty(Container.Cart.Items);
             Page.SendBackButtonPressed();
             await Shown<HomePageWidget>();
+        }
+
+        [Fact]
+        public async Task ABonusCodeAppliedAtStep3StaysAfterOrderDetailsAndGoesWithTheOrder() {
+            var session = await SignedIn();
+            await MisalioApi.UserUpdate(session, Email, "Ann", "Lee", "1 Main St", "", "Austin", "TX", "73301", "5550100");
+            Cart.Add(new CartItem2("9780134685991", 1, ConditionTypes.New, EditionTypes.UsEdition, true));
+            await StartAtHome();
+            TapIcon("tab_cart_gray.png");
+            var cart = await Shown<CartPage2>();
+            await Until(() => Tree(cart).OfType<Label>().Any(it => it.Text == "Effective Java"));
+            Press(cart, "Checkout");
+            Press(await Shown<CheckoutStep1Page>(), "Next");
+            Press(await Shown<CheckoutStep2Page>(), "Next");
+
+            var step3 = await Shown<CheckoutStep3Page>();
+            ((Entry)NameScope.GetNameScope(step3).FindByName("BonusCodeEntry")).Text = "welcome5";
+            Tap(step3, "Apply");
+            await Until(() => ((CheckoutStep3ViewModel)step3.BindingContext).BonusCode == "WELCOME5");
+            Tap(step3, "Show more");
+            await Shown<OrderDetailsPage>();
+            Page.SendBackButtonPressed();
+
+            step3 = await Shown<CheckoutStep3Page>();
+            var vm = (CheckoutStep3ViewModel)step3.BindingContext;
+            await Until(() => vm.BonusCode == "WELCOME5" && !vm.Loading);
+            Assert.True(Find<Label>(step3, it => it.Text == "+5% to your first order").IsVisible);
+            // The total the server answered for the order, on its way to the thank-you page.
+            var total = 0.0;
+            var openThankYou = vm.OpenThankYou;
+            vm.OpenThankYou = (s, t, o) => openThankYou(s, total = t, o);
+            Tap(step3, " I agree to the ");
+            Press(step3, "Sell books");
+            await Showing("confirmed, follow the steps below");
+            Assert.Equal(25.2, total);
         }
     }
 }
