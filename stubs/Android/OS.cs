@@ -74,12 +74,14 @@ namespace Android.Media
         public string? DataSource { get; private set; }
         public bool Looping { get; set; }
         public bool IsPlaying { get; private set; }
+        public bool IsReleased { get; private set; }
         public (float Left, float Right) Volume { get; private set; } = (1f, 1f);
 
         public void Reset() => (DataSource, IsPlaying) = (null, false);
         public void SetDataSource(string path) => DataSource = path;
         public void Prepare() { if (DataSource == null) throw new Java.Lang.IllegalStateException("no data source"); }
         public void Stop() => IsPlaying = false;
+        public void Release() => (IsPlaying, IsReleased) = (false, true);
         public void SetVolume(float leftVolume, float rightVolume) => Volume = (leftVolume, rightVolume);
 
         public void Start()

@@ -68,6 +68,7 @@ public class WebView : AbsoluteLayout
     }
 
     public void StopLoading() { }
+    public void Destroy() { }
     public void Reload() => Show(Url);
     public bool CanGoBack() => _index > 0;
     public bool CanGoForward() => _index < _history.Count - 1;

@@ -21,6 +21,6 @@ public class CalroVioLoggerBuilder
     }
 
     public static void Init(params LogTarget[] targets) =>
-        LoggerFactory<ServicesLoggerBuilder>.Init(targets);
+        LoggerFactory<CalroVioLoggerBuilder>.Init(targets);
 
 }

@@ -63,11 +63,11 @@ namespace Services
             var response = await System.Threading.Tasks.Task.Run(requestMe.ExecuteAndWait);
             Log.Info(response.RawResponse);
             
-            var json = graphRequestCallback.Response.JSONObject;
-            var id = json.OptString("id", null);
-            var email = json.OptString("email", null);
-            var firstName = json.OptString("first_name", null);
-            var lastName = json.OptString("last_name", null);
+            var json = graphRequestCallback.Response?.JSONObject;
+            var id = json?.OptString("id", null);
+            var email = json?.OptString("email", null);
+            var firstName = json?.OptString("first_name", null);
+            var lastName = json?.OptString("last_name", null);
 
             if (id == null || firstName == null || lastName == null)
             {

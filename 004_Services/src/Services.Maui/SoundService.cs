@@ -31,6 +31,7 @@ namespace Services
             File.WriteAllBytes(filePath, bytes);
             
             _mediaPlayer?.Stop();
+            _mediaPlayer?.Release();
             _mediaPlayer = new MediaPlayer();
             _mediaPlayer.Reset();
             _mediaPlayer.SetDataSource(filePath);

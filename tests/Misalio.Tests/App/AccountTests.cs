@@ -58,6 +58,12 @@ namespace Misalio.Tests.App {
             var page = await Shown<LoginPage2>();
             Find<ButtonSecondary>(page, it => it.Text == "Sign in with Facebook").Command.Execute(null);
             var browser = Widgets(await Shown<WebPageWidget>()).OfType<BrowserWidget>().Single();
+            browser.CanNavigateToValue.Value($"https://{MisalioApi.Host}/api/user/token/retrieve?user={login.userId}&token=expired");
+            Assert.Equal("Facebook Login: Session expired, please sign in again", await Alerted(1));
+
+            page = await Shown<LoginPage2>();
+            Find<ButtonSecondary>(page, it => it.Text == "Sign in with Facebook").Command.Execute(null);
+            browser = Widgets(await Shown<WebPageWidget>()).OfType<BrowserWidget>().Single();
             browser.CanNavigateToValue.Value($"https://{MisalioApi.Host}/api/user/token/retrieve?user={login.userId}&token={login.token}");
             await Showing("Sign out");
             Assert.Equal(login.token, new SessionManager(Storage).CurrentSession!.Token);

@@ -8,6 +8,7 @@ using Misalio.Model;
 using Misalio.Pages2;
 using Misalio.Pages2.Checkout;
 using Misalio.Views;
+using Widgets.Browser;
 using Xunit;
 
 namespace Misalio.Tests.App {
@@ -58,8 +59,8 @@ namespace Misalio.Tests.App {
             await Shown<HomePageWidget>();
         }
 
-        [Fact]
-        public async Task ABonusCodeAppliedAtStep3StaysAfterOrderDetailsAndGoesWithTheOrder() {
+        // A signed-in user with name and address, and a book in the cart, at step 3.
+        private async Task<(Session, CheckoutStep3Page)> AtStep3() {
             var session = await SignedIn();
             await MisalioApi.UserUpdate(session, Email, "Ann", "Lee", "1 Main St", "", "Austin", "TX", "73301", "5550100");
             Cart.Add(new CartItem2("9780134685991", 1, ConditionTypes.New, EditionTypes.UsEdition, true));
@@ -70,8 +71,12 @@ namespace Misalio.Tests.App {
             Press(cart, "Checkout");
             Press(await Shown<CheckoutStep1Page>(), "Next");
             Press(await Shown<CheckoutStep2Page>(), "Next");
+            return (session, await Shown<CheckoutStep3Page>());
+        }
 
-            var step3 = await Shown<CheckoutStep3Page>();
+        [Fact]
+        public async Task ABonusCodeAppliedAtStep3StaysAfterOrderDetailsAndGoesWithTheOrder() {
+            var (_, step3) = await AtStep3();
             ((Entry)NameScope.GetNameScope(step3).FindByName("BonusCodeEntry")).Text = "welcome5";
             Tap(step3, "Apply");
             await Until(() => ((CheckoutStep3ViewModel)step3.BindingContext).BonusCode == "WELCOME5");
@@ -91,6 +96,17 @@ namespace Misalio.Tests.App {
             Press(step3, "Sell books");
             await Showing("confirmed, follow the steps below");
             Assert.Equal(25.2, total);
+        }
+
+        [Fact]
+        public async Task AUserCheckThatFailsAfterThePayPalPageShowsItsErrorAndStep3() {
+            var (session, step3) = await AtStep3();
+            ((CheckoutStep3ViewModel)step3.BindingContext).UsePaypalPayment();
+            var browser = Widgets(await Shown<WebPageWidget>()).OfType<BrowserWidget>().Single();
+            await MisalioApi.DeleteAccount(session);
+            browser.CurrentUrl = $"http://{MisalioApi.Host}/paypal/process/identity?user={session.UserId}&email=ann.pay@mail.example";
+            Assert.Equal("Paypal: Session expired, please sign in again", await Alerted(1));
+            await Shown<CheckoutStep3Page>();
         }
     }
 }

@@ -3,7 +3,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Media;
 using Android.Views;
+using Android.Webkit;
 using Android.Widget;
 using CalroVio.NewPages;
 using CalroVio.Pages;
@@ -38,6 +40,12 @@ namespace Misalio.Tests.Droid {
             TapAccountTab();
             await Shown<MyAccountPageWidget>();
             await Showing("My account", "FAQ");
+
+            // A page that asks for a password the app doesn't have is cancelled.
+            Tap("FAQ");
+            await Shown<WebPageWidget>();
+            var browser = Views().Select(it => it.View).OfType<BrowserView.Droid.BrowserView>().Single();
+            Assert.True(((WebView)browser.GetChildAt(0)!).ReceiveHttpAuthRequest(MisalioApi.Host, "Misalio").Cancelled);
         }
 
         [Fact]
@@ -67,6 +75,12 @@ namespace Misalio.Tests.Droid {
             await Home();
             Assert.True(ScannerCamera.DeliverFrame(new ScannerFrame(1280, 720, 90, new[] { "9780134685991" }, new string[0])));
             await Showing("Effective Java", "$24.00");
+
+            // The next sound lets the player before it go.
+            var sound = MediaPlayer.LastStarted!;
+            Assert.True(ScannerCamera.DeliverFrame(new ScannerFrame(1280, 720, 90, new[] { "9780201616224" }, new string[0])));
+            await Until(() => MediaPlayer.LastStarted != sound);
+            Assert.True(sound.IsReleased);
         }
 
         [Fact]

@@ -96,6 +96,15 @@ namespace Misalio.Tests.Widgets {
             gesture.OnEvent(new FingerUpEvent(20, 10, 0));
             await WaitFor(() => host.X == -200f);
             Assert.Equal((-200f, 2), (host.X, pager.PageIndexValue.Value));
+
+            // A tap on the last page stays there.
+            pager.NextPage();
+            await Task.Delay(100);
+            Assert.Equal((-200f, 2), (host.X, pager.PageIndexValue.Value));
+
+            pager.Pages = (new TextWidget(), new TextWidget());
+            Assert.Equal(new Vector2(200, 50), host.Size);
+            Assert.Equal(new Vector2(100, 0), pager.Pages[1].Position);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Specialized;
 using Microsoft.Maui.Controls;
 
 namespace Controls
@@ -19,6 +20,10 @@ namespace Controls
 		static void Refresh(BindableObject bindable, object oldValue, object newValue)
 		{
 			var control = (ItemsControl)bindable;
+			if (oldValue is INotifyCollectionChanged oldItems)
+				oldItems.CollectionChanged -= control.OnCollectionChanged;
+			if (newValue is INotifyCollectionChanged newItems)
+				newItems.CollectionChanged += control.OnCollectionChanged;
 			var layout = control.ItemsLayout?.CreateContent() as Layout ?? new StackLayout();
 			if (control.ItemTemplate != null)
 			{
@@ -31,5 +36,7 @@ namespace Controls
 			}
 			control.Content = layout;
 		}
+
+		void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Refresh(this, null, null);
 	}
 }

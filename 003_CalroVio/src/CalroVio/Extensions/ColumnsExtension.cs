@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -23,9 +24,9 @@ namespace Misalio {
                 }else if(item == "*") {
                     columnCollection.Add(new ColumnDefinition(){ Width = new GridLength(1, GridUnitType.Star) });
                 }else if(item.EndsWith("*")) {
-                    columnCollection.Add(new ColumnDefinition(){ Width = new GridLength(double.Parse(item.Replace("*", "")), GridUnitType.Star) });
+                    columnCollection.Add(new ColumnDefinition(){ Width = new GridLength(double.Parse(item.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Star) });
                 }else {
-                    columnCollection.Add(new ColumnDefinition(){ Width = new GridLength(double.Parse(item.Replace("*", "")), GridUnitType.Absolute) });
+                    columnCollection.Add(new ColumnDefinition(){ Width = new GridLength(double.Parse(item.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Absolute) });
                 }
             }
 

@@ -12,6 +12,7 @@ namespace CalroVio.NewPages
         private readonly OverflowWidget _cartFull;
         private readonly TextWidget _count;
         private readonly TextWidget _price;
+        private int _cartUpdates;
 
         public TopMenuWidget(ImageRepository imageRepository, Services.IPlatformInfo platformInfo, string title, Action toggleFlash, Action openCart)
         {
@@ -127,6 +128,7 @@ namespace CalroVio.NewPages
 
         public void UpdateCart(int count, double price, bool animated)
         {
+            var update = ++_cartUpdates;
             if (count == 0)
             {
                 _cartEmpty.Visible = true;
@@ -165,6 +167,8 @@ namespace CalroVio.NewPages
                 })
                 .WithCallback((dt) =>
                 {
+                    if (update != _cartUpdates)
+                        return;
                     _cartFull.LayoutParams.WithWidth((int)dt);
                     Layout();
                 })

@@ -233,9 +233,22 @@ namespace Misalio.Storyboards
 
                     async void Reload()
                     {
-                        var checkoutParams = _checkoutParams;
-                        var payload = await MisalioApi.ValidateUser(_checkoutParams.Session);
-                        checkoutParams.Payload = payload;
+                        try
+                        {
+                            var checkoutParams = _checkoutParams;
+                            var payload = await MisalioApi.ValidateUser(_checkoutParams.Session);
+                            checkoutParams.Payload = payload;
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error(ex);
+
+                            var message = ex.ExtractMessage();
+                            if (!string.IsNullOrWhiteSpace(message))
+                            {
+                                await _alertService.DisplayAlert("Paypal", message, "OK");
+                            }
+                        }
                         state.CompleteWithClose();
                     }
 
@@ -575,9 +588,24 @@ namespace Misalio.Storyboards
 
                                 async void CompleteAsync()
                                 {
-                                    session = await _sessionManager.UpdateSessionAsync(session);
+                                    try
+                                    {
+                                        session = await _sessionManager.UpdateSessionAsync(session);
 
-                                    state.CompleteWithContinue(session, null);
+                                        state.CompleteWithContinue(session, null);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        Log.Error(ex);
+
+                                        var message = ex.ExtractMessage();
+                                        if (!string.IsNullOrWhiteSpace(message))
+                                        {
+                                            await _alertService.DisplayAlert("Facebook Login", message, "OK");
+                                        }
+
+                                        state.CompleteWithClose();
+                                    }
                                 }
 
                                 CompleteAsync();

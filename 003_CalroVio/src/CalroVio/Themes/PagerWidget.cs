@@ -84,7 +84,7 @@ namespace Widgets.Ext
 			Widgets = _host;
 			Gestures.Add(new PagerGesture(this));
 			Subscribe(SizeValue, OnSize);
-			Subscribe(WidgetsValue, OnSize);
+			Subscribe(_host.WidgetsValue, OnSize);
 		}
 		
 		void OnSize()
@@ -112,7 +112,7 @@ namespace Widgets.Ext
 			int newpage;
 			if (tap)
 			{
-				newpage = _downPage+1;
+				newpage = Math.Min(_downPage+1, _host.Widgets.Count-1);
 			}
 			else
 			{

@@ -108,10 +108,12 @@ namespace CalroVio.NewPages
 			if (_cartCount == 0)
 			{
 				_red.Visible = false;
+				_count.Visible = false;
 				return;
 			}
 
 			_red.Visible = true;
+			_count.Visible = true;
 			_count.Text = _cartCount.ToString();
 		}
 	}

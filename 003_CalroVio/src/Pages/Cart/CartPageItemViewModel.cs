@@ -80,6 +80,7 @@ namespace Misalio.Pages2
             RaiseChanged(nameof(ImageUrl));
             RaiseChanged(nameof(Title));
             RaiseChanged(nameof(ISBN10));
+            RaiseChanged(nameof(BookCover));
             CostTotal = await CartUtils.GetPriceAsync(CartItem, _bookInfoService);
         }
         

@@ -76,6 +76,8 @@ namespace BrowserView.Droid
 
             // Usuń, zwolnij wszystkie WebViewe.
             this.RemoveAllViews();
+            foreach (var aView in ArrOfViewGroups)
+                (aView as Android.Webkit.WebView)?.Destroy();
 
             // Wyzeruj stan kontrolki.
             CurrentUrl = "";
@@ -129,8 +131,7 @@ namespace BrowserView.Droid
         {
             if (ActiveWebView != null && ActiveWebView.CanGoBack())
                 ActiveWebView.GoBack();
-
-            if (this.ChildCount > 1)
+            else if (this.ChildCount > 1)
                 ActiveWebView.EvaluateJavascript("window.close()", null);
         }
 
@@ -154,13 +155,15 @@ namespace BrowserView.Droid
             webView.EvaluateJavascript("window.print = function(){ myJsBridge.print(); };", null);
         }
 
-        private void OnReceivedHttpAuthRequest(string host, Action<string, string> proceedHandler)
+        private void OnReceivedHttpAuthRequest(string host, Action<string, string> proceedHandler, System.Action cancelHandler)
         {
             if (host != null && Credentials.TryGetValue(host, out var authdata))
             {
                 var (username, password) = authdata;
                 proceedHandler(username, password);
             }
+            else
+                cancelHandler();
         }
 
         private void CloseWebView(Android.Webkit.WebView webView)
@@ -170,6 +173,7 @@ namespace BrowserView.Droid
                 System.Console.WriteLine("### CloseWebView - unexpected active webView");
 
             RemoveView(webView);
+            webView.Destroy();
         }
 
         private void OnPageStarted(string url)
@@ -304,13 +308,13 @@ namespace BrowserView.Droid
         private readonly Func<string, bool> _shouldOverrideUrlLoading;
         private readonly Action<string> _onPageStarted;
         private readonly Action<string> _onPageFinished;
-        private readonly Action<string, Action<string, string>> _onReceivedHttpAuthRequest;
+        private readonly Action<string, Action<string, string>, System.Action> _onReceivedHttpAuthRequest;
 
         public CustomWebViewClient(
             Func<string, bool> shouldOverrideUrlLoading,
             Action<string> onPageStarted,
             Action<string> onPageFinished,
-            Action<string, Action<string, string>> onReceivedHttpAuthRequest)
+            Action<string, Action<string, string>, System.Action> onReceivedHttpAuthRequest)
         {
             _shouldOverrideUrlLoading = shouldOverrideUrlLoading;
             _onPageStarted = onPageStarted;
@@ -345,7 +349,7 @@ namespace BrowserView.Droid
 
         public override void OnReceivedHttpAuthRequest(Android.Webkit.WebView view, HttpAuthHandler handler, string host, string realm)
         {
-            _onReceivedHttpAuthRequest(host, handler.Proceed);
+            _onReceivedHttpAuthRequest(host, handler.Proceed, handler.Cancel);
         }
     }
 }

@@ -51,21 +51,23 @@ public class MainStoryboardRunner
 
   static async void StartAsync(TorlaToContainer services)
   {
+    var cts = new CancellationTokenSource();
     try
     {
-      var cts = new CancellationTokenSource();
       services.BookInfo.Start(cts.Token);
 
       var run = _storyboard.RunFromStart(CancellationToken.None);
       using (services.PushNotifications.ObserveNotification(true).Subscribe(_storyboard.OnNotification))
         await run;
-
-      cts.Cancel();
-      cts.Dispose();
     }
     catch (Exception ex)
     {
       _log.Error(ex);
+    }
+    finally
+    {
+      cts.Cancel();
+      cts.Dispose();
     }
   }
 }

@@ -22,7 +22,7 @@ public class ScreenOnService : IScreenOnService
 		RegisterReceiver();
 	}
 
-	private ScreenBroadcastReceiver? _screenReceiver;
+	private readonly ScreenBroadcastReceiver _screenReceiver = new ScreenBroadcastReceiver(Android.App.Application.Context);
 
 	bool? _keepScreenOn;
 	private async void RegisterReceiver()
@@ -41,8 +41,7 @@ public class ScreenOnService : IScreenOnService
 		var filter = new IntentFilter(Intent.ActionScreenOn);
 		filter.AddAction(Intent.ActionScreenOff);
 
-		_screenReceiver = new ScreenBroadcastReceiver(activity);
-		activity.RegisterReceiver(_screenReceiver, filter);
+		Android.App.Application.Context.RegisterReceiver(_screenReceiver, filter);
 	}
 
 	public bool KeepScreenOn
