@@ -132,18 +132,18 @@ namespace Misalio.Core.Services
         {
             var tmp = new List<IGetBookInfoRequest>();
 
-            try
+            while (!token.IsCancellationRequested)
             {
-                while (!token.IsCancellationRequested)
+                try
                 {
                     await Task.Delay(10000, token);
                     await RefreshPricesInternalAsync(
                         tmp,
                         DateTime.Now.AddMinutes(-5));
                 }
+                catch (TaskCanceledException) { }
+                catch { }
             }
-            catch (TaskCanceledException) { }
-            catch { }
         }
 
         public async Task RefreshPricesAsync()
@@ -222,7 +222,7 @@ namespace Misalio.Core.Services
                 count += req.MaxCount;
                 if (!req.HasNextLevel)
                 {
-                    if (level > 0 && level + 1 < list.Count)
+                    if (level + 1 < list.Count)
                     {
                         list.RemoveRange(level + 1, list.Count - level - 1);
                     }

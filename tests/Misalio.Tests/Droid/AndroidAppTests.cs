@@ -15,6 +15,9 @@ using Misalio.Pages2;
 using Misalio.Storyboards;
 using PhoneCamera;
 using Services;
+using Widgets.Browser;
+using Widgets.Browser.Droid;
+using Widgets.Core;
 using Widgets.Droid;
 using Widgets.Maui.Controls;
 using Xunit;
@@ -68,6 +71,30 @@ namespace Misalio.Tests.Droid {
             Tap(view => view is EditText);
             Activity.DispatchKeyEvent(new KeyEvent(0, "9780132350884", 0, KeyEventFlags.SoftKeyboard));
             await Showing("Clean Code", "$15.00");
+
+            // One press of Enter, down and up, accepts the edit once.
+            var field = (IWidgetView)Views().Select(it => it.View).OfType<EditText>().Single();
+            var accepted = 0;
+            ((TextInputWidget)field.Widget!).EditAccepted.Add(() => accepted++);
+            field.AndroidView.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+            field.AndroidView.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
+            Assert.Equal(1, accepted);
+        }
+
+        [Fact]
+        public void TheRendererLoadsABrowsersHtmlOverItsUrlAndGivesBackTheViewsOfARemovedScroll() {
+            var factory = new ViewFactory(new Activity());
+            BrowserWidgetModule.Register(factory);
+            var browser = (BrowserView.Droid.BrowserView)factory.GetView(new BrowserWidget { Url = "https://store.example/faq", Html = "<p>FAQ</p>" }).AndroidView;
+            Assert.Equal("<p>FAQ</p>", ((WebView)browser.GetChildAt(0)!).LoadedData);
+
+            var text = new TextWidget();
+            var list = new ContainerWidget { Widgets = new ScrollWidget { Content = text } };
+            var scroll = (ViewGroup)((ViewGroup)factory.GetView(list).AndroidView).GetChildAt(0)!;
+            var textView = (IWidgetView)((ViewGroup)scroll.GetChildAt(0)!).GetChildAt(0)!;
+            Assert.Same(text, textView.Widget);
+            list.Widgets = ImmutableList<AWidget>.Empty;
+            Assert.Null(textView.Widget);
         }
 
         [Fact]

@@ -115,8 +115,6 @@ namespace Widgets.Browser.Droid
         {
             if (!TryGetWidget(out var browser)) return;
 
-            if (!string.IsNullOrEmpty(browser.UrlValue.Value)) return;
-
             var html = browser.HtmlValue.Value;
             if (string.IsNullOrEmpty(html)) return;
             

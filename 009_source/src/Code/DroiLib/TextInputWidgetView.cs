@@ -45,7 +45,7 @@ namespace Widgets.Droid {
     }
 
     private void TextInputWidgetView_KeyPress(object? sender, KeyEventArgs e) {
-      if(e.KeyCode == global::Android.Views.Keycode.Enter) {
+      if(e.KeyCode == global::Android.Views.Keycode.Enter && e.Event?.Action == global::Android.Views.KeyEventActions.Down) {
         TextInputWidget _w = WidgetValue.Value;
         if(_w != null) {
           _w.EditAccepted.Fire();

@@ -36,7 +36,7 @@ namespace Widgets.Ext {
                 currentLeft += Spacing;
             }
 
-            Width = currentLeft - Spacing + Padding.Right;
+            Width = currentLeft - (widgets.Count > 0 ? Spacing : 0) + Padding.Right;
             if (LayoutParams == null) {
                 LayoutParams = new LayoutParams();
             }

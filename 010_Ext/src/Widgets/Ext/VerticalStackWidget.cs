@@ -36,7 +36,7 @@ namespace Widgets.Ext {
                 currentTop += Spacing;
             }
 
-            var height = currentTop - Spacing + Padding.Bottom;
+            var height = currentTop - (widgets.Count > 0 ? Spacing : 0) + Padding.Bottom;
             if (LayoutParams == null) {
                 LayoutParams = new LayoutParams();
             }

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Services;
 using Widgets.Core;
@@ -13,12 +14,12 @@ public class ImageFactoryWrapper : IImageFactory
         _lifecycleService = lifecycleService;
     }
 
-    private static readonly Dictionary<Context, Widgets.Droid.ImageFactory> _imageFactoryCache = new();
+    private static readonly ConditionalWeakTable<Context, Widgets.Droid.ImageFactory> _imageFactoryCache = new();
 
     private IImageFactory GetImageFactory(Context context)
     {
         if (!_imageFactoryCache.TryGetValue(context, out var imageFactory))
-            _imageFactoryCache[context] = imageFactory = new Widgets.Droid.ImageFactory(context);
+            _imageFactoryCache.Add(context, imageFactory = new Widgets.Droid.ImageFactory(context));
         return imageFactory;
     }
 

@@ -12,8 +12,8 @@ internal class MauiAndroidPlatformInfo : IPlatformInfo
     }
     public IObservable<IPlatformInfo> Changed => _other.Changed;
     
-    public double SafeAreaInsetsLeft => _other.SafeAreaInsetsRight;
-    public double SafeAreaInsetsRight => _other.SafeAreaInsetsLeft;
+    public double SafeAreaInsetsLeft => _other.SafeAreaInsetsLeft;
+    public double SafeAreaInsetsRight => _other.SafeAreaInsetsRight;
     public double SafeAreaInsetsTop => 0;
     public double SafeAreaInsetsBottom => 0;
     public double ScreenWidth => _other.ScreenWidth;

@@ -40,6 +40,7 @@ namespace Widgets.Droid
         private void OnWidgetChanged()
         {
             _disposables.Clear();
+            _contentWrapperView.ReturnViewChildren(_factory);
 
             var widget = WidgetValue.Value;
             if (widget == null)
