@@ -111,8 +111,8 @@ namespace Misalio.Core.Services
         {
             {
                 var strKey = string.Format("{0}-{1}", isbn13, firstInCart);
-                if (!_requests.TryGetValue(strKey, out var all10) ||
-                    all10 != list)
+                if (!_requests.TryGetValue(strKey, out var all13) ||
+                    all13 != list)
                 {
                     _requests[strKey] = list;
                 }
@@ -120,8 +120,8 @@ namespace Misalio.Core.Services
 
             {
                 var strKey = string.Format("{0}-{1}", isbn10, firstInCart);
-                if (!_requests.TryGetValue(strKey, out var all13) ||
-                    all13 != list)
+                if (!_requests.TryGetValue(strKey, out var all10) ||
+                    all10 != list)
                 {
                     _requests[strKey] = list;
                 }
@@ -239,7 +239,7 @@ namespace Misalio.Core.Services
             isbn = isbn.ToUpperInvariant();
         }
 
-        private (double, int, string) PrerarePriceResult(
+        private (double, int, string) PreparePriceResult(
             IGetBookInfoRequest2 req,
             EditionTypes edition)
         {
@@ -272,7 +272,7 @@ namespace Misalio.Core.Services
             if (req != null)
             {
                 await req.WaitAsync();
-                return PrerarePriceResult(req, edition);
+                return PreparePriceResult(req, edition);
             }
 
             await Task.WhenAll(list.Select((it) => it.WaitAsync()));
@@ -280,14 +280,14 @@ namespace Misalio.Core.Services
             req = list.FirstOrDefault((it) => it.ResponseCount == count);
             if (req != null)
             {
-                return PrerarePriceResult(req, edition);                
+                return PreparePriceResult(req, edition);                
             }
 
             req = _misalioApiService.CreateGetBookInfo2(isbn, firstInCart, count, condition);
             SaveReq2(req);
             await req.SendAsync();
 
-            return PrerarePriceResult(req, edition);
+            return PreparePriceResult(req, edition);
         }
 
         public async Task<IReadOnlyList<int>> SplitByLevelsAsync(string isbn, int quantity, bool firstInCart)
