@@ -16,7 +16,7 @@ public partial class App : Application
             page =>
             {
                 MainPage = page;
-                MainPageChanged?. Invoke();
+                MainPageChanged?.Invoke();
             },
             initAsync);
     }

@@ -7,7 +7,7 @@ namespace QuaveRex {
             Microsoft.Maui.Controls.Grid grid = new Microsoft.Maui.Controls.Grid();
             Misalio.ColumnsExtension columns = new Misalio.ColumnsExtension();
             columns.Source = "*/auto/auto/*";
-            grid.SetValue(Microsoft.Maui.Controls.Grid.ColumnDefinitionsProperty, ((Microsoft.Maui.Controls.Xaml.IMarkupExtension)columns).ProvideValue(null!));
+            grid.SetValue(Microsoft.Maui.Controls.Grid.ColumnDefinitionsProperty, columns.ProvideValue(null!));
             grid.SetValue(Microsoft.Maui.Controls.Grid.PaddingProperty, new Microsoft.Maui.Thickness(0d));
             Misalio.Views.CssView frame = new Misalio.Views.CssView();
             frame.SetValue(Microsoft.Maui.Controls.Grid.ColumnSpanProperty, 4);
