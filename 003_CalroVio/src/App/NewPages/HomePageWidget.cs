@@ -106,7 +106,7 @@ namespace CalroVio.NewPages
                     _toast,
                 },
                 LayoutParams = new LayoutParams().
-                    WithTop(44 + (float)_platformInfo.SafeAreaInsetsTop - 6).
+                    WithTop(TopMenuWidget.ContentHeight + (float)_platformInfo.SafeAreaInsetsTop - 6).
                     WithBottom((float)_platformInfo.SafeAreaInsetsBottom - 6)
             };
 
@@ -125,8 +125,8 @@ namespace CalroVio.NewPages
                 return;
             }
 
-            double minhss = _platformInfo.ScreenHeight * 0.85;
-            if (size.Y > minhss)
+            double minHeight = _platformInfo.ScreenHeight * 0.85;
+            if (size.Y > minHeight)
             {
                 _bottomMenu.Visible = true;
                 _help.Visible = true;

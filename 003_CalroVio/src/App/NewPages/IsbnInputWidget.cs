@@ -101,9 +101,9 @@ namespace CalroVio.NewPages
 
         public void EnterText(string enter)
         {
-            (int selectionStart_, int selectionEnd) = _input.Selection;
+            (int selectionStart, int selectionEnd) = _input.Selection;
             string t = _input.Text??"";
-            string before = selectionStart_ < t.Length ? t.Substring(0, selectionStart_) : t;
+            string before = selectionStart < t.Length ? t.Substring(0, selectionStart) : t;
             string after = selectionEnd < t.Length ? t.Substring(selectionEnd) : "";
             _input.Text = before + enter + after;
             int selection = before.Length + enter.Length;
