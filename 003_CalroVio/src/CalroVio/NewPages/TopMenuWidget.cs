@@ -165,11 +165,11 @@ namespace CalroVio.NewPages
                 {
 
                 })
-                .WithCallback((dt) =>
+                .WithCallback((width) =>
                 {
                     if (update != _cartUpdates)
                         return;
-                    _cartFull.LayoutParams.WithWidth((int)dt);
+                    _cartFull.LayoutParams.WithWidth((int)width);
                     Layout();
                 })
                 .Play();
