@@ -21,7 +21,7 @@ namespace CalroVio.NewPages
 		public BottomMenuWidget(
 			ImageRepository imageRepository,
 			Services.IPlatformInfo platformInfo,
-			Action? action1, Action? action2, Action? action3)
+			Action? openScanner, Action? openCart, Action? openProfile)
 		{
 			var safeBottom = (float)platformInfo.SafeAreaInsetsBottom;
 			var back = new BorderWidget
@@ -31,11 +31,11 @@ namespace CalroVio.NewPages
 				Radius = 6,
 				LayoutParams = new LayoutParams().WithBottom(-6),
 			};
-			var tab1 = CreateTabButton(imageRepository, action1, 
+			var tab1 = CreateTabButton(imageRepository, openScanner, 
 				"tab_barcode_gray.png", "tab_barcode_blue.png");
-			var tab2 = CreateTabButton(imageRepository, action2, 
+			var tab2 = CreateTabButton(imageRepository, openCart, 
 				"tab_cart_gray.png", "tab_cart_blue.png");
-			var tab3 = CreateTabButton(imageRepository, action3, 
+			var tab3 = CreateTabButton(imageRepository, openProfile, 
 				"tab_person_gray.png", "tab_person_blue2.png");
 			_red = new BorderWidget
 			{
@@ -70,7 +70,7 @@ namespace CalroVio.NewPages
 		}
 
 		static OverflowWidget CreateTabButton(ImageRepository imageRepository, Action? action,
-			string icon1, string icon2)
+			string inactiveIcon, string activeIcon)
 		{
 			// Вкладка без действия не кликабельна.
 			if (action == null)
@@ -78,7 +78,7 @@ namespace CalroVio.NewPages
 				{
 					Widgets = new ImageWidget
 					{
-						Image = imageRepository.GetImage(icon2),
+						Image = imageRepository.GetImage(activeIcon),
 						LayoutParams = new LayoutParams().WithSize(28, 28),
 					},
 				};
@@ -87,7 +87,7 @@ namespace CalroVio.NewPages
 			{
 				Widgets = new ButtonWidget
 				{
-					Icon = imageRepository.GetImage(icon1),
+					Icon = imageRepository.GetImage(inactiveIcon),
 					IconSize = (28f, 28f),
 					ClickAction = action,
 				},
