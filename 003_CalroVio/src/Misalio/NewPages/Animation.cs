@@ -187,8 +187,7 @@ namespace CalroVio.NewPages
 
 		public float GetValueF(TimeSpan time)
 		{
-			var val = GetValue(time);
-			return (float)val;
+			return (float)GetValue(time);
 		}
 
 		public double GetValue(TimeSpan time)
