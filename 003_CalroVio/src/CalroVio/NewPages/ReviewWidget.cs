@@ -86,7 +86,7 @@ namespace CalroVio.NewPages
 
             _submitButton = new ButtonWidget
             {
-                StyleId = "PrimaryDisabled",
+                StyleId = MisalioTheme.PrimaryDisabledStyle,
                 Text = "Submit",
                 LayoutParams = new LayoutParams()
                     .WithHeight(48)
@@ -97,7 +97,7 @@ namespace CalroVio.NewPages
 
             var notNowButton = new ButtonWidget
             {
-                StyleId = "Secondary",
+                StyleId = MisalioTheme.SecondaryStyle,
                 Text = "Not now",
                 ClickAction = () => NotNowAction?.Invoke(),
                 LayoutParams = new LayoutParams()
@@ -137,7 +137,7 @@ namespace CalroVio.NewPages
                 _starsList[i].Icon = i < index ? _goldStar : _greyStar;
             }
 
-            _submitButton.StyleId = "Primary";
+            _submitButton.StyleId = MisalioTheme.PrimaryStyle;
             _submitButton.ClickAction = () =>
             {
                 SubmitAction?.Invoke();
