@@ -8,7 +8,7 @@ internal class WhiteTopMenuWidget : OverflowWidget
 {
     public const float ContentHeight = 44;
     public const float ShadowHeight = 5;
-    public bool NeedRequestNotifications
+    public bool BackButtonVisible
     {
         get => _button.Visible;
         set => _button.Visible = value;
