@@ -149,7 +149,7 @@ class MyAccountPageController:DefaultPageControllerBase{
 
 class MyAccountPageWidget:DefaultPageWidgetBase{
 	private readonly float _safeAreaTop;
-	private readonly List<(AWidget Tuple,Func<bool> Condition)> _items=new();
+	private readonly List<(AWidget Widget,Func<bool> Condition)> _items=new();
 	private readonly MyAccountUserInfoWidget _userInfo;
 	private readonly MyAccountTopMenuWidget _topMenu;
 	private readonly BottomMenuWidget _bottomMenu;
@@ -207,7 +207,7 @@ class MyAccountPageWidget:DefaultPageWidgetBase{
 			LayoutParams=new LayoutParams().WithTop(0)
 		};
 
-		var miles=new OverflowWidget{
+		var listPanel=new OverflowWidget{
 			Widgets=_list
 		};
 
@@ -225,12 +225,12 @@ class MyAccountPageWidget:DefaultPageWidgetBase{
 		var separator=new MyAccountSeparatorWidget();
 
 		_content=new VerticalGridWidget{
-			Widgets=(_topMenu,separator,miles,_version,languageSeparator,_bottomMenu),
+			Widgets=(_topMenu,separator,listPanel,_version,languageSeparator,_bottomMenu),
 		};
 
 		Widgets=(fill,_content,_loading,_noInternet);
 
-		IsSignedIn.Subscribe(new Action(UpdateItems));
+		IsSignedIn.Subscribe(UpdateItems);
 	}
 
 	public void SetSession(Session? session){
@@ -247,14 +247,14 @@ class MyAccountPageWidget:DefaultPageWidgetBase{
 		var widgets=_content.Widgets.Where(it => it!=_userInfo).ToList();
 		if(IsSignedIn.Value) {
 			widgets.Insert(1,_userInfo);
-			_topMenu.LayoutParams=new LayoutParams().WithHeight(_safeAreaTop+44+76+20).WithBottom(-(76+20));
+			_topMenu.LayoutParams=new LayoutParams().WithHeight(_safeAreaTop+MyAccountTopMenuWidget.ContentHeight+MyAccountUserInfoWidget.DefaultHeight+MyAccountSeparatorWidget.DefaultHeight).WithBottom(-(MyAccountUserInfoWidget.DefaultHeight+MyAccountSeparatorWidget.DefaultHeight));
 		}
 		else {
-			_topMenu.LayoutParams=new LayoutParams().WithHeight(_safeAreaTop+44+20).WithBottom(-20);
+			_topMenu.LayoutParams=new LayoutParams().WithHeight(_safeAreaTop+MyAccountTopMenuWidget.ContentHeight+MyAccountSeparatorWidget.DefaultHeight).WithBottom(-MyAccountSeparatorWidget.DefaultHeight);
 		}
 		_content.Widgets=widgets.ToArray();
 
-		_list.Widgets=_items.Where(it => it.Condition()).Select(it => it.Tuple).ToImmutableList();
+		_list.Widgets=_items.Where(it => it.Condition()).Select(it => it.Widget).ToImmutableList();
 	}
 
 	private void CreateItem(string title,string? iconName,bool showArrow,Action action,Func<bool>? condition=null){
