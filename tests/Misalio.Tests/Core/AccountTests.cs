@@ -35,7 +35,7 @@ namespace Misalio.Tests.Core {
             Assert.False(after.incomplete);
             Assert.Equal(StateCodes.GetIndexOf("Texas"), StateCodes.GetIndexOf(after.data.state));
             using var web = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-            Assert.Equal("/user/orders", (await web.GetAsync(sessions.AutorizeWebUrl("/user/orders"))).Headers.Location!.ToString());
+            Assert.Equal("/user/orders", (await web.GetAsync(sessions.AuthorizeWebUrl("/user/orders"))).Headers.Location!.ToString());
 
             sessions.LogOut();
             Assert.Null(await new SessionManager(_storage).GetValidSessionAsync());

@@ -188,7 +188,7 @@ namespace Misalio.Storyboards
 
         protected override async void WebTransactionsHistory(WebTransactionsHistoryState state)
         {
-            string autorizeWebUrl = _sessionManager.AutorizeWebUrl("/user/orders/buyback?is_mobile_app=true");
+            string authorizeWebUrl = _sessionManager.AuthorizeWebUrl("/user/orders/buyback?is_mobile_app=true");
 
             var reviewExtensionController = new ReviewExtensionController(
                 _servicesContainer.ImageRepository,
@@ -200,7 +200,7 @@ namespace Misalio.Storyboards
                 new WebPageController(
                     "Transactions History",
                     _servicesContainer,
-                    url: autorizeWebUrl,
+                    url: authorizeWebUrl,
                     extension: reviewExtensionController),
                 c => c.RunAsync(state.CompleteWithClose));
         }
@@ -218,7 +218,7 @@ namespace Misalio.Storyboards
         {
             _eventTracker.TrackEvent("WebChangePaypal");
 
-            var url = MisalioApi.AutorizeWebUrl(_checkoutParams.Session, _checkoutParams.Payload.meta.paypalIdentityUrl + "&is_mobile_app=true");
+            var url = MisalioApi.AuthorizeWebUrl(_checkoutParams.Session, _checkoutParams.Payload.meta.paypalIdentityUrl + "&is_mobile_app=true");
             _systemActionsService.ClearCookies();
 
             async void Finish(string arg)
@@ -698,7 +698,7 @@ namespace Misalio.Storyboards
 
             var orderId = _thankYouParams.OrderId;
 
-            string autorizeWebUrl = _sessionManager.AutorizeWebUrl("/user/sell/order/" + orderId + "?is_mobile_app=true");
+            string authorizeWebUrl = _sessionManager.AuthorizeWebUrl("/user/sell/order/" + orderId + "?is_mobile_app=true");
 
             var popupController = new PopupExtensionController(
                 _servicesContainer.ImageRepository,
@@ -709,7 +709,7 @@ namespace Misalio.Storyboards
                 new WebPageController(
                     "Transactions History",
                     _servicesContainer,
-                    url: autorizeWebUrl,
+                    url: authorizeWebUrl,
                     extension: popupController),
                 c => c.RunAsync(state.CompleteWithClose));
         }

@@ -112,7 +112,7 @@ class MyAccountPageController:DefaultPageControllerBase{
 
 	internal void ChangePassword(){
 		_tracker!.TrackEvent("ChangePasswordPressed");
-		var url=_sessionManager.AutorizeWebUrl("/user/account/edit#change_password");
+		var url=_sessionManager.AuthorizeWebUrl("/user/account/edit#change_password");
 		_servicesContainer!.ExternalApp.OpenBrowser(url);
 	}
 

@@ -58,5 +58,5 @@ public class SessionManager
       _storage.SaveString(Key, null);
    }
 
-   public string AutorizeWebUrl(string path) => MisalioApi.AutorizeWebUrl(CurrentSession, path);
+   public string AuthorizeWebUrl(string path) => MisalioApi.AuthorizeWebUrl(CurrentSession, path);
 }

@@ -81,7 +81,7 @@ public static class MisalioApi
          bonus_code = bonusCode
       });
 
-   public static string AutorizeWebUrl(Session? session, string url) =>
+   public static string AuthorizeWebUrl(Session? session, string url) =>
       session == null
          ? BaseUrl + url
          : $"{BaseUrl}/api/user/token/login?user={E(session.UserId)}&token={E(session.Token)}&_destination={E(url)}";
