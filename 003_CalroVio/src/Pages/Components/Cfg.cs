@@ -9,7 +9,7 @@ public class Cfg
     internal static readonly string GooglePackageId = "com.misalio.misalio";
     readonly IStorage _storage;
 
-    internal static long CurentTimestamp => (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
+    internal static long CurrentTimestamp => (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
 
     public Cfg(IStorage storage)
     {

@@ -15,7 +15,7 @@ public class ReviewFeatureController
 
     public void AllowReview()
     {
-        _cfg.ReviewEnabledTimestamp = Cfg.CurentTimestamp;
+        _cfg.ReviewEnabledTimestamp = Cfg.CurrentTimestamp;
     }
 
     public bool TryAutoShow()
@@ -29,7 +29,7 @@ public class ReviewFeatureController
     public void OnNotNow()
     {
         _tracker.TrackEvent("RateUsNotNowPressed");
-        _cfg.LastNotNowTimestamp = Cfg.CurentTimestamp;
+        _cfg.LastNotNowTimestamp = Cfg.CurrentTimestamp;
         _cfg.LastNotNowRunNumber = _cfg.RunNumber;
     }
 
