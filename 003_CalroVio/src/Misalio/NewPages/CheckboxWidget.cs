@@ -37,7 +37,7 @@ namespace CalroVio.NewPages
 				ClickAction = Toggle,
 			};
 			text.LayoutParams = new LayoutParams()
-				.WithWidth(imageRepository.MesureText(text).Item1);
+				.WithWidth(imageRepository.MeasureText(text).Item1);
 			Spacing = 10f;
 			LayoutParams = new LayoutParams().WithHeight(22);
 			Widgets = (_image, text);

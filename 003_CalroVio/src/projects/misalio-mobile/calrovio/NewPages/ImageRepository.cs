@@ -54,10 +54,10 @@ public class ImageRepository{
 
 	public (float width,float height) MeasureText(TextWidget widget){
 		var font=widget.Font??_imageFactory.GetDefaultFont();
-		return font.MeasureText(widget.Text,(float)widget.FontSize);
+		return font.MeasureText(widget.Text,widget.FontSize);
 	}
 
-	public (float width,float height) MesureText(ButtonWidget widget){
+	public (float width,float height) MeasureText(ButtonWidget widget){
 		var font=widget.Font??_imageFactory.GetDefaultFont();
 		return font.MeasureText(widget.Text,widget.FontSize);
 	}
