@@ -32,8 +32,8 @@ public static class CartUtils
 
    public static async Task<(double, string)> GetPriceAsync2(this CartItem2 self, IBookInfoService bookInfoService)
    {
-      var (price, _, condition) = await bookInfoService.GetPriceAsync(self.ISBN13, self.Quantity, self.Condition, self.Edition, self.FirstInCart);
+      var (price, _, error) = await bookInfoService.GetPriceAsync(self.ISBN13, self.Quantity, self.Condition, self.Edition, self.FirstInCart);
 
-      return (price, condition);
+      return (price, error);
    }
 }
