@@ -94,7 +94,7 @@ namespace Misalio.Storyboards
         {
             if (!_pagesCache.TryGetValue(typeof(T), out var page))
             {
-                _pagesCache[typeof(T)] = page = (Page)createFunc();
+                _pagesCache[typeof(T)] = page = createFunc();
             }
 
             _mainPageSetter(page);
@@ -341,7 +341,7 @@ namespace Misalio.Storyboards
 
         protected override void IsUserCompleted(IsUserCompletedState state, Session arg0, FacebookUserProfile arg1) => IsUserCompletedImpl(state, arg0, null, arg1);
 
-        protected async void IsUserCompletedImpl(IsUserCompletedState state, Session session, GoogleHelperUserProfile arg1, FacebookUserProfile arg2)
+        protected async void IsUserCompletedImpl(IsUserCompletedState state, Session session, GoogleHelperUserProfile googleProfile, FacebookUserProfile facebookProfile)
         {
             try
             {
@@ -361,7 +361,7 @@ namespace Misalio.Storyboards
 
                 var payload = await MisalioApi.ValidateUser(session);
 
-                state.CompleteWithYes(new CheckoutParams(session, payload, arg1, arg2));
+                state.CompleteWithYes(new CheckoutParams(session, payload, googleProfile, facebookProfile));
             }
             catch (Exception ex)
             {
