@@ -166,7 +166,6 @@ public class Cart : ICart
          r.Add(dictionary);
       }
 
-      var json = AKJson.Encode(r);
-      _cfg.CartItemsJson = json;
+      _cfg.CartItemsJson = AKJson.Encode(r);
    }
 }

@@ -99,7 +99,6 @@ internal static class DtoUtils
          return;
       }
 
-      var str = value.ToString();
-      self[key] = str;
+      self[key] = value.ToString();
    }
 }
