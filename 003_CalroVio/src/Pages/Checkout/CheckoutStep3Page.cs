@@ -18,7 +18,7 @@ public partial class CheckoutStep3Page
 	protected override bool OnBackButtonPressed() => this.OnBackButtonPressed(base.OnBackButtonPressed);
 
 	// A book of the order: cover, title, price.
-	private sealed class jr
+	private sealed class BookTemplate
 	{
 		public object[] parentValues;
 		public CheckoutStep3Page root;
@@ -34,7 +34,7 @@ public partial class CheckoutStep3Page
 	}
 
 	// The row the books stand in.
-	private sealed class js
+	private sealed class BooksLayoutTemplate
 	{
 		public object[] parentValues;
 		public CheckoutStep3Page root;

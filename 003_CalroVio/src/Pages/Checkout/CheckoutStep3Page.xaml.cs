@@ -336,7 +336,7 @@ public partial class CheckoutStep3Page : ContentPage
 		books.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Books"));
 
 		var bookTemplate = new DataTemplate();
-		var bookTemplateContent = new jr
+		var bookTemplateContent = new BookTemplate
 		{
 			parentValues = new object[] { bookTemplate, books, booksScroll, content, scroll, layout, this },
 			root = this,
@@ -345,7 +345,7 @@ public partial class CheckoutStep3Page : ContentPage
 		books.SetValue(ItemsControl.ItemTemplateProperty, bookTemplate);
 
 		var booksLayout = new DataTemplate();
-		var booksLayoutContent = new js
+		var booksLayoutContent = new BooksLayoutTemplate
 		{
 			parentValues = new object[] { booksLayout, books, booksScroll, content, scroll, layout, this },
 			root = this,
