@@ -29,8 +29,7 @@ class OrderDetailsViewModel : NotifyPropertyChanged
 
       Tasks.AsyncVoid(async () =>
       {
-         var price = await _cart.GetTotalOffer(bookInfoService);
-         TotalPrice = price;
+         TotalPrice = await _cart.GetTotalOffer(bookInfoService);
 
          var books = new List<OrderDetailsItemViewModel>();
 
@@ -38,7 +37,7 @@ class OrderDetailsViewModel : NotifyPropertyChanged
          {
             var bookDescription =
                await bookInfoService.GetBookDescriptionAsync(cartItem.ISBN13, cartItem.FirstInCart);
-            var price1 = await cartItem.GetPriceAsync(bookInfoService);
+            var price = await cartItem.GetPriceAsync(bookInfoService);
             var item = new OrderDetailsItemViewModel(
                bookDescription.ImageUrl,
                bookDescription.Title,
@@ -47,7 +46,7 @@ class OrderDetailsViewModel : NotifyPropertyChanged
                cartItem.Condition,
                cartItem.Edition,
                cartItem.Quantity,
-               price1);
+               price);
 
             books.Add(item);
          }
