@@ -372,8 +372,7 @@ namespace Misalio.Pages2
             {
                 StartLoadingStrategy(cts.Token);
                 await Tasks.NextFrame();
-                var r = await func();
-                return r;
+                return await func();
             }
             finally
             {

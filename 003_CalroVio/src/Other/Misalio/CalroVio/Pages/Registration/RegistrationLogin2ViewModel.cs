@@ -49,8 +49,7 @@ namespace Misalio.Pages2
             
             Tasks.AsyncVoid(async () =>
             {
-                var totalOffer = await cart.GetTotalOffer(bookInfoService);
-                TotalPrice = totalOffer;
+                TotalPrice = await cart.GetTotalOffer(bookInfoService);
                 RaiseChanged(nameof(TotalPrice));
             });
         }
