@@ -402,7 +402,7 @@ namespace Misalio.Storyboards
                     tracker: _eventTracker,
                     openRegistration: () => state.CompleteWithOpenRegistration(),
                     googleLogin: () => state.CompleteWithGoogleSignIn(),
-                    faceebookLogin: () => state.CompleteWithFacebookSignIn(),
+                    facebookLogin: () => state.CompleteWithFacebookSignIn(),
                     appleLogin: () => state.CompleteWithAppleSignIn(),
                     showLastStepEarn: showLastStepEarn)
                 {

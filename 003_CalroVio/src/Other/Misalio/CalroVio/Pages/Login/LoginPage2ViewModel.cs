@@ -33,7 +33,7 @@ namespace Misalio.Pages2
             TrackerComponent tracker,
             Action openRegistration,
             Action googleLogin,
-            Action faceebookLogin,
+            Action facebookLogin,
             Action appleLogin,
             bool showLastStepEarn)
         {
@@ -42,7 +42,7 @@ namespace Misalio.Pages2
 
             OpenRegistration = openRegistration;
             GoogleLogin = googleLogin;
-            FacebookLogin = faceebookLogin;
+            FacebookLogin = facebookLogin;
             AppleLogin = appleLogin;
             AppleLoginAvailable = appleSignIn?.IsAvailable == true;
             ShowLastStepEarn = showLastStepEarn;
