@@ -16,21 +16,21 @@ namespace Misalio {
 
         public Object ProvideValue(IServiceProvider serviceProvider) {
             var split			= Source.Split(';', ',', '/').Select(it => it.Trim()).ToList();
-            var columnCollection= new RowDefinitionCollection();
+            var rowCollection= new RowDefinitionCollection();
 
             foreach(var item in split) {
                 if(item == "auto") {
-                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(0, GridUnitType.Auto) });
+                    rowCollection.Add(new RowDefinition(){ Height = new GridLength(0, GridUnitType.Auto) });
                 }else if(item == "*") {
-                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(1, GridUnitType.Star) });
+                    rowCollection.Add(new RowDefinition(){ Height = new GridLength(1, GridUnitType.Star) });
                 }else if(item.EndsWith("*")) {
-                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(double.Parse(item.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Star) });
+                    rowCollection.Add(new RowDefinition(){ Height = new GridLength(double.Parse(item.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Star) });
                 }else {
-                    columnCollection.Add(new RowDefinition(){ Height = new GridLength(double.Parse(item.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Absolute) });
+                    rowCollection.Add(new RowDefinition(){ Height = new GridLength(double.Parse(item.Replace("*", ""), CultureInfo.InvariantCulture), GridUnitType.Absolute) });
                 }
             }
 
-            return columnCollection;
+            return rowCollection;
         }
     }
 
