@@ -29,7 +29,7 @@ namespace Services
             var activity = await _androidActivityService.GetActivityAsync();
             await Logout();
             var facebookCallbackProxy = new FacebookCallbackProxy();
-            void OnActivityResultDelegate(int arg1, Result arg2, Intent arg3) => LoginManager.Instance.OnActivityResult((int)arg2, arg3, facebookCallbackProxy);
+            void OnActivityResultDelegate(int requestCode, Result resultCode, Intent data) => LoginManager.Instance.OnActivityResult((int)resultCode, data, facebookCallbackProxy);
             Java.Lang.Object loginObj;
             try
             {
@@ -177,23 +177,23 @@ namespace Services
         
         private class FacebookCallbackProxy : Java.Lang.Object, IFacebookCallback
         {
-            public Task<Java.Lang.Object> Task => _cts.Task;
+            public Task<Java.Lang.Object> Task => _tcs.Task;
 
-            private readonly TaskCompletionSource<Java.Lang.Object> _cts = new TaskCompletionSource<Java.Lang.Object>();
+            private readonly TaskCompletionSource<Java.Lang.Object> _tcs = new TaskCompletionSource<Java.Lang.Object>();
             
             public void OnCancel()
             {
-                _cts.TrySetCanceled();
+                _tcs.TrySetCanceled();
             }
 
             public void OnError(FacebookException error)
             {
-                _cts.TrySetException(error);
+                _tcs.TrySetException(error);
             }
 
             public async void OnSuccess(Java.Lang.Object result)
             {
-                _cts.TrySetResult(result);
+                _tcs.TrySetResult(result);
             }
         }
     }
