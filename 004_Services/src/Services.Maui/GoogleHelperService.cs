@@ -90,8 +90,7 @@ namespace Services
         {
             if (resultCode == Result.Ok)
             {
-                var x = Auth.GoogleSignInApi.GetSignInResultFromIntent(data);
-                _googleSignInResult = x;
+                _googleSignInResult = Auth.GoogleSignInApi.GetSignInResultFromIntent(data);
                 _signInCompletion.TrySetResult(null);
             }
             else if (resultCode == Result.Canceled)
