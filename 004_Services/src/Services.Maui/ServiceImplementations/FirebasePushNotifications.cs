@@ -43,11 +43,11 @@ namespace Services
             {
                 try
                 {
-                    var x = await FirebaseMessaging.Instance.GetToken();
-                    var y = $"{x}";
-                    if (!string.IsNullOrEmpty(y))
+                    var result = await FirebaseMessaging.Instance.GetToken();
+                    var token = $"{result}";
+                    if (!string.IsNullOrEmpty(token))
                     {
-                        SetToken(y);
+                        SetToken(token);
                         return;
                     }
                 }
