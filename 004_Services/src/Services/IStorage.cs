@@ -2,7 +2,7 @@ namespace Services
 {
     public interface IStorage
     {
-        string? LoadString(string key, string defolt = null);
+        string? LoadString(string key, string defaultValue = null);
         void SaveString(string key, string? value);
     }
 }

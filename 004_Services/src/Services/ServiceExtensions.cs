@@ -11,9 +11,9 @@ namespace Services
             storage.SaveString(key, value.ToString("R", CultureInfo.InvariantCulture));
         }
 
-        public static double LoadDouble(this IStorage storage, string key, double defolt)
+        public static double LoadDouble(this IStorage storage, string key, double defaultValue)
         {
-            return double.TryParse(storage.LoadString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : defolt;
+            return double.TryParse(storage.LoadString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
         }
 
         public static IDisposable UsingKeepScreenOn(this IScreenOnService screenOn)

@@ -60,7 +60,7 @@ namespace Misalio.Tests.Core {
     public class MemoryStorage : IStorage {
         public readonly Dictionary<string, string?> Values = new Dictionary<string, string?>();
 
-        public string? LoadString(string key, string defolt = null) => Values.TryGetValue(key, out var value) ? value : defolt;
+        public string? LoadString(string key, string defaultValue = null) => Values.TryGetValue(key, out var value) ? value : defaultValue;
 
         public void SaveString(string key, string? value) {
             if (value == null)

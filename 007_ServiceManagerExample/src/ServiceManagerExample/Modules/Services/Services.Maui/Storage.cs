@@ -15,16 +15,16 @@ public class Storage : IStorage
 		_preferences = Application.Context.GetSharedPreferences("_name_", FileCreationMode.Private);
 	}
 
-	public string? LoadString(string key, string defolt)
+	public string? LoadString(string key, string defaultValue)
 	{
 		try
 		{
-			return _preferences.GetString(key, defolt);
+			return _preferences.GetString(key, defaultValue);
 		}
 		catch (Exception ex)
 		{
 			_log.Debug($"{nameof(LoadString)} Exception:{ex}");
-			return defolt;
+			return defaultValue;
 		}
 	}
 
