@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Widgets.Core;
 
 namespace Widgets.Browser {
-    /// <summary>A web page: the view loads Url, or Html when Url is empty.</summary>
+    /// <summary>A web page: the view loads Html, or Url when Html is empty.</summary>
     public class BrowserWidget : AWidget {
         public readonly BindableValue<string> UrlValue = new BindableValue<string>("");
         public readonly BindableValue<string> HtmlValue = new BindableValue<string>("");
