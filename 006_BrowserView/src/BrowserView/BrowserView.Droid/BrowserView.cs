@@ -67,8 +67,8 @@ namespace BrowserView.Droid
         public void CloseAllPages()
         {
             // Zatrzymaj wszystkie WebViewe.
-            var ArrOfViewGroups = Enumerable.Range(0, this.ChildCount).Select(index => this.GetChildAt(index)).ToList();
-            foreach (var aView in ArrOfViewGroups)
+            var childViews = Enumerable.Range(0, this.ChildCount).Select(index => this.GetChildAt(index)).ToList();
+            foreach (var aView in childViews)
             {
                 if (aView is Android.Webkit.WebView webView)
                     webView.StopLoading();
@@ -76,7 +76,7 @@ namespace BrowserView.Droid
 
             // Usuń, zwolnij wszystkie WebViewe.
             this.RemoveAllViews();
-            foreach (var aView in ArrOfViewGroups)
+            foreach (var aView in childViews)
                 (aView as Android.Webkit.WebView)?.Destroy();
 
             // Wyzeruj stan kontrolki.
@@ -121,7 +121,7 @@ namespace BrowserView.Droid
             webView.LayoutParameters = new LayoutParams(-1, -1);
             webView.SetLayerType(LayerType.Hardware, null);
 
-            SetupJavascriptBrigde(webView);
+            SetupJavascriptBridge(webView);
 
             this.AddView(webView);
             return webView;
@@ -146,7 +146,7 @@ namespace BrowserView.Droid
             ActiveWebView?.Reload();
         }
 
-        private void SetupJavascriptBrigde(Android.Webkit.WebView webView)
+        private void SetupJavascriptBridge(Android.Webkit.WebView webView)
         {
             if (webView == null)
                 return;
@@ -185,7 +185,7 @@ namespace BrowserView.Droid
                 CurrentUrl = url;
                 CanGoBack = canGoBack;
 
-                SetupJavascriptBrigde(ActiveWebView);
+                SetupJavascriptBridge(ActiveWebView);
             }
             catch (System.ObjectDisposedException)
             {
@@ -202,7 +202,7 @@ namespace BrowserView.Droid
                 CurrentUrl = url;
                 CanGoBack = canGoBack;
 
-                SetupJavascriptBrigde(ActiveWebView);
+                SetupJavascriptBridge(ActiveWebView);
             }
             catch (System.ObjectDisposedException)
             {
