@@ -118,7 +118,7 @@ namespace BrowserView.Droid
             webView.Settings.UseWideViewPort = true;
             webView.Settings.SetSupportMultipleWindows(true);
 
-            webView.LayoutParameters = new LayoutParams(-1, -1);
+            webView.LayoutParameters = new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
             webView.SetLayerType(LayerType.Hardware, null);
 
             SetupJavascriptBridge(webView);
