@@ -48,7 +48,7 @@ public class SystemActionsService : ISystemActionsService
 	{
 		try
 		{
-			if ((int)Build.VERSION.SdkInt < 21)
+			if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
 			{
 				var cookieSyncManager = CookieSyncManager.Instance;
 				cookieSyncManager.StartSync();
