@@ -6,7 +6,7 @@ namespace Widgets.Camera
 {
   public static class CameraUtils
   {
-    private static string[] IsIsbnPrefix13 = {"978", "979", "290"};
+    private static string[] Isbn13Prefixes = {"978", "979", "290"};
 
     private static bool IsISBN(this string self)
     {
@@ -24,7 +24,7 @@ namespace Widgets.Camera
         }
         return 0 == (n % 11);
       }
-      else if (self.Length == 13 && IsIsbnPrefix13.Any(it => self.StartsWith(it)))
+      else if (self.Length == 13 && Isbn13Prefixes.Any(it => self.StartsWith(it)))
       {
         if (!self.ToCharArray().All(char.IsDigit)) return false;
         var n = self.ToCharArray().Select(it => it - '0').ToArray();
@@ -78,10 +78,10 @@ namespace Widgets.Camera
       return false;
     }
 
-    public static IEnumerable<string> EnumerateChunks(IEnumerable<string> obj)
+    public static IEnumerable<string> EnumerateChunks(IEnumerable<string> texts)
     {
       var word = new List<char>();
-      foreach (var str in obj)
+      foreach (var str in texts)
       foreach (var line in str.Split('\n'))
       {
         word.Clear();
