@@ -60,20 +60,20 @@ namespace Widgets.Droid
 
             var (prevX, prevY) = u.StartPoint;
 
-            path.MoveTo((float)u.StartPoint.X * density, (float)u.StartPoint.Y * density);
+            path.MoveTo(u.StartPoint.X * density, u.StartPoint.Y * density);
             foreach (var segm in u.Segments)
             {
                 if (segm is Core.Polyline polyline)
                 {
                     foreach (var p in polyline.Points)
                     {
-                        path.LineTo((float)p.X * density, (float)p.Y * density);
+                        path.LineTo(p.X * density, p.Y * density);
                         (prevX, prevY) = p;
                     }
                 }
                 else if (segm is Core.Line line)
                 {
-                    path.LineTo((float)line.Point.X * density, (float)line.Point.Y * density);
+                    path.LineTo(line.Point.X * density, line.Point.Y * density);
                     (prevX, prevY) = line.Point;
                 }
                 else if (segm is Core.Arc arc)
@@ -81,7 +81,7 @@ namespace Widgets.Droid
                     var r = (float)arc.Radius * density;
 
                     var p1 = (Core.Vector2)(prevX, prevY) * density;
-                    var p2 = (Core.Vector2)arc.Point * density;
+                    var p2 = arc.Point * density;
                     var v = p2 - p1;
                     var l = v.Length();
                     if (r * 2 < l)
