@@ -19,7 +19,7 @@ namespace Widgets.Droid
             _fontScale = context.Resources.Configuration.FontScale;
             _textView = new Android.Widget.TextView(context)
             {
-                LayoutParameters = new Android.Views.ViewGroup.LayoutParams(-2, -2),
+                LayoutParameters = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent),
             };
         }
 

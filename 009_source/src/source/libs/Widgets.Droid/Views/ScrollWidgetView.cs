@@ -31,7 +31,7 @@ namespace Widgets.Droid
             LayoutParameters = new FrameLayout.LayoutParams(0, 0);
 
             _contentWrapperView = new FrameLayout(factory.Context);
-            _contentWrapperView.LayoutParameters = new FrameLayout.LayoutParams(-1, -2);
+            _contentWrapperView.LayoutParameters = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.WrapContent);
             AddView(_contentWrapperView);
 
             WidgetValue.Changed += OnWidgetChanged;
