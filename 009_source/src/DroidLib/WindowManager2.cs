@@ -9,8 +9,7 @@ public class WindowManager2 : ISingleWindowHost {
     public WindowManager2(Context context, Action<View> startActivity) {
         var configuration = context.Resources!.Configuration!;
         configuration.FontScale = 1.0f;
-        var newContext = context.CreateConfigurationContext(configuration)!;
-        _context = newContext;
+        _context = context.CreateConfigurationContext(configuration)!;
         _startActivity = startActivity;
         _viewFactory = new(_context);
 

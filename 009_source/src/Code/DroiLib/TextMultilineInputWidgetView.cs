@@ -35,8 +35,7 @@ namespace Widgets.Droid {
         return;
       try {
         _textUpdateBlocked = true;
-        string _text = $"{e.Text}";
-        w.Text = _text;
+        w.Text = $"{e.Text}";
       } finally {
         _textUpdateBlocked = false;
       }
