@@ -25,7 +25,7 @@ namespace Widgets.Droid {
     internal static global::Android.Graphics.Color ToAndroidColor(this RgbaColor color) => new global::Android.Graphics.Color(color.R, color.G, color.B, color.A);
 
     internal static string Dump(this global::Android.Views.View v, string depth = "") {
-      string ret = (depth + "" + v.GetType().Name + "(x:" + v.GetX() + ", y:" + v.GetY() + ", w:" + v.Width + ", h:" + v.Height + ")\n");
+      string ret = depth + v.GetType().Name + "(x:" + v.GetX() + ", y:" + v.GetY() + ", w:" + v.Width + ", h:" + v.Height + ")\n";
       global::Android.Views.ViewGroup? vg = v as global::Android.Views.ViewGroup;
       if(vg != null) {
         for(int i = 0; i < vg.ChildCount; i++) {
