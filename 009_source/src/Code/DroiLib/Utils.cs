@@ -4,7 +4,7 @@ using Android.Widget;
 using Widgets.Core;
 
 namespace Widgets.Droid {
-  public static class ViewExtentions {
+  public static class ViewExtensions {
     internal static void ApplyPosition<T, T2>(this T self, BindableValue<T2> widgetValue, ViewFactory factory) where T: global::Android.Views.View, IWidgetView where T2: AWidget {
       var w = widgetValue.Value;
       if(w == null) {
