@@ -46,10 +46,10 @@ namespace Widgets.Droid {
 
     private void TextInputWidgetView_KeyPress(object? sender, KeyEventArgs e) {
       if(e.KeyCode == global::Android.Views.Keycode.Enter && e.Event?.Action == global::Android.Views.KeyEventActions.Down) {
-        TextInputWidget _w = WidgetValue.Value;
-        if(_w != null) {
-          _w.EditAccepted.Fire();
-          _w.FocusedValue.Value = false;
+        TextInputWidget w = WidgetValue.Value;
+        if(w != null) {
+          w.EditAccepted.Fire();
+          w.FocusedValue.Value = false;
         }
       }
       e.Handled = false;
@@ -57,16 +57,16 @@ namespace Widgets.Droid {
 
     private void OnWidgetChanged() {
       _disposables.Clear();
-      TextInputWidget _w = WidgetValue.Value;
-      if(_w == null)
+      TextInputWidget w = WidgetValue.Value;
+      if(w == null)
         return;
-      _w.BasicSubscriptions(this, _factory, _disposables);
-      _w.HintValue.Subscribe(OnHintChanged, _disposables);
-      _w.TextSizeValue.Subscribe(OnTextSizeChanged, _disposables);
-      _w.TextColorValue.Subscribe(OnTextColorChanged, _disposables);
-      _w.InputTypeValue.Subscribe(OnInputTypeChanged, _disposables);
-      _w.FontValue.Subscribe(OnFontChanged, _disposables);
-      _disposables.Add(_w.SelectAll.Add(OnSelectAllCallback));
+      w.BasicSubscriptions(this, _factory, _disposables);
+      w.HintValue.Subscribe(OnHintChanged, _disposables);
+      w.TextSizeValue.Subscribe(OnTextSizeChanged, _disposables);
+      w.TextColorValue.Subscribe(OnTextColorChanged, _disposables);
+      w.InputTypeValue.Subscribe(OnInputTypeChanged, _disposables);
+      w.FontValue.Subscribe(OnFontChanged, _disposables);
+      _disposables.Add(w.SelectAll.Add(OnSelectAllCallback));
     }
 
     private void OnHintChanged(string value) {

@@ -43,18 +43,18 @@ namespace Widgets.Droid {
 
     private void OnWidgetChanged() {
       _disposables.Clear();
-      TextMultilineInputWidget _w = WidgetValue.Value;
-      if(_w == null)
+      TextMultilineInputWidget w = WidgetValue.Value;
+      if(w == null)
         return;
-      _w.BasicSubscriptions(this, _factory, _disposables);
-      _w.HintValue.Subscribe(OnHintChanged, _disposables);
-      _w.TextValue.Subscribe(OnTextChanged, _disposables);
-      _w.TextSizeValue.Subscribe(OnTextSizeChanged, _disposables);
-      _w.TextColorValue.Subscribe(OnTextColorChanged, _disposables);
-      _w.FontValue.Subscribe(OnFontChanged, _disposables);
-      _disposables.Add(_w.ClearFocus.Add(OnClearFocusCallback));
-      _disposables.Add(_w.RequestFocus.Add(OnRequestFocusCallback));
-      _disposables.Add(_w.SelectAll.Add(OnSelectAllCallback));
+      w.BasicSubscriptions(this, _factory, _disposables);
+      w.HintValue.Subscribe(OnHintChanged, _disposables);
+      w.TextValue.Subscribe(OnTextChanged, _disposables);
+      w.TextSizeValue.Subscribe(OnTextSizeChanged, _disposables);
+      w.TextColorValue.Subscribe(OnTextColorChanged, _disposables);
+      w.FontValue.Subscribe(OnFontChanged, _disposables);
+      _disposables.Add(w.ClearFocus.Add(OnClearFocusCallback));
+      _disposables.Add(w.RequestFocus.Add(OnRequestFocusCallback));
+      _disposables.Add(w.SelectAll.Add(OnSelectAllCallback));
     }
 
     private void OnHintChanged(string value) {

@@ -25,18 +25,18 @@ namespace Widgets.Droid {
 
     private void OnWidgetChanged() {
       _disposables.Clear();
-      TextWidget _w = WidgetValue.Value;
-      if(_w == null)
+      TextWidget w = WidgetValue.Value;
+      if(w == null)
         return;
-      _w.BasicSubscriptions(this, _factory, _disposables);
-      _w.TextValue.Subscribe(OnTextChanged, _disposables);
-      _w.TextColorValue.Subscribe(OnTextColorChanged, _disposables);
-      _w.TextSizeValue.Subscribe(OnTextSizeChanged, _disposables);
-      _w.HorizontalTextAlignmentValue.Subscribe(OnTextAlignChanged, _disposables);
-      _w.VerticalTextAlignmentValue.Subscribe(OnTextAlignChanged, _disposables);
-      _w.MultilineValue.Subscribe(OnMultilineChanged, _disposables);
-      _w.EllipsizeValue.Subscribe(OnEllipsizeChanged, _disposables);
-      _w.FontValue.Subscribe(OnFontChanged, _disposables);
+      w.BasicSubscriptions(this, _factory, _disposables);
+      w.TextValue.Subscribe(OnTextChanged, _disposables);
+      w.TextColorValue.Subscribe(OnTextColorChanged, _disposables);
+      w.TextSizeValue.Subscribe(OnTextSizeChanged, _disposables);
+      w.HorizontalTextAlignmentValue.Subscribe(OnTextAlignChanged, _disposables);
+      w.VerticalTextAlignmentValue.Subscribe(OnTextAlignChanged, _disposables);
+      w.MultilineValue.Subscribe(OnMultilineChanged, _disposables);
+      w.EllipsizeValue.Subscribe(OnEllipsizeChanged, _disposables);
+      w.FontValue.Subscribe(OnFontChanged, _disposables);
     }
 
     private void OnMultilineChanged(bool value) {
