@@ -25,11 +25,11 @@ namespace Widgets.Droid {
       InputType = global::Android.Text.InputTypes.ClassText | global::Android.Text.InputTypes.TextFlagMultiLine;
       Gravity = GravityFlags.Top | GravityFlags.Left;
       SetMaxLines(100);
-      TextChanged += TextInputWidgetView_TextChanged;
+      TextChanged += TextMultilineInputWidgetView_TextChanged;
       WidgetValue.Changed += OnWidgetChanged;
     }
 
-    private void TextInputWidgetView_TextChanged(object? sender, global::Android.Text.TextChangedEventArgs e) {
+    private void TextMultilineInputWidgetView_TextChanged(object? sender, global::Android.Text.TextChangedEventArgs e) {
       TextMultilineInputWidget w = WidgetValue.Value;
       if(w == null)
         return;
