@@ -54,7 +54,5 @@ namespace Widgets.Droid {
       disposables.Add(widget.SizeValue.Subscribe(() => view.ApplyPosition(view.Widget, factory)));
       disposables.Add(widget.VisibleValue.Subscribe(v => view.AndroidView.Visibility = v ? global::Android.Views.ViewStates.Visible : global::Android.Views.ViewStates.Invisible));
     }
-
-    public static void BasicSubscriptions<TView>(this TView view, AWidget widget, ViewFactory factory, Utils.CompositeDisposable disposables) where TView: global::Android.Views.View, IWidgetView => widget.BasicSubscriptions(view, factory, disposables);
   }
 }

@@ -62,7 +62,7 @@ namespace Widgets.Browser.Droid
             widget.Progress = 0;
             widget.CanPrint = true;
 
-            this.BasicSubscriptions(widget, this._factory, _disposables);
+            widget.BasicSubscriptions(this, this._factory, _disposables);
 
             widget.UrlValue.Subscribe(OnUrlChanged, _disposables);
             widget.HtmlValue.Subscribe(OnHtmlChanged, _disposables);

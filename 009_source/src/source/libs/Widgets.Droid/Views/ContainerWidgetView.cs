@@ -43,7 +43,7 @@ namespace Widgets.Droid
             if (widget == null)
                 return;
 
-            this.BasicSubscriptions(widget, _factory, _disposables);
+            widget.BasicSubscriptions(this, _factory, _disposables);
 
             widget.WidgetsValue.Subscribe(SyncChildren, _disposables);
             SyncChildren();

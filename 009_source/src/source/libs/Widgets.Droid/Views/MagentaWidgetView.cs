@@ -44,7 +44,7 @@ namespace Widgets.Droid
             if (widget == null)
                 return;
 
-            this.BasicSubscriptions(widget, _factory, _disposables);
+            widget.BasicSubscriptions(this, _factory, _disposables);
         }
 
         private ALGraphics.Paint PrepareFillPaint(Core.RgbaColor color)

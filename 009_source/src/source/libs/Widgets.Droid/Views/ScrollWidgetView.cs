@@ -46,7 +46,7 @@ namespace Widgets.Droid
             if (widget == null)
                 return;
 
-            this.BasicSubscriptions(widget, _factory, _disposables);
+            widget.BasicSubscriptions(this, _factory, _disposables);
             widget.ContentValue.Subscribe(OnWidgetContentChanged, _disposables);
 
             try
