@@ -7,6 +7,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using CalroVio.NewPages;
 using CalroVio.Pages;
+using Controls;
 using Microsoft.Maui.Controls;
 using Misalio.Misalio.Model.Requests;
 using Misalio.Resources;
@@ -46,11 +47,16 @@ namespace Misalio.Tests.App {
 
         protected AWidget Widget => ((WidgetsHostPage)Application.MainPage).ContentWidget;
 
+        // A page shown again keeps its last view model until the storyboard hands it the new one.
+        private object? _shownViewModel;
+
         protected async Task<T> Shown<T>() where T : class {
             T? found = null;
             try {
                 await Until(() => (found = (Application.MainPage is WidgetsHostPage host ? host.ContentWidget : (object)Application.MainPage) as T) != null
-                    && (found is not Page page || page.BindingContext != null));
+                    && (found is not Page page || page.BindingContext != null && page.BindingContext != _shownViewModel && Bound(page)));
+                if (found is Page shown)
+                    _shownViewModel = shown.BindingContext;
                 // The storyboard hands a page its view model on its own thread: let it bind.
                 await Task.Delay(100);
             }
@@ -59,6 +65,10 @@ namespace Misalio.Tests.App {
             }
             return found!;
         }
+
+        // The page's view model has reached each of its elements but the items of a list.
+        private static bool Bound(Page page) => Tree(page).Except(Tree(page).OfType<ItemsControl>().SelectMany(it => Tree(it.Content).Skip(1)))
+            .All(it => it.BindingContext == page.BindingContext);
 
         // The widgets a person sees, parents first.
         protected static IEnumerable<AWidget> Widgets(AWidget? widget) => widget?.Visible != true ? Enumerable.Empty<AWidget>() : widget switch {

@@ -43,6 +43,7 @@ namespace Misalio.Tests.Droid {
             TapAccountTab();
             await Shown<MyAccountPageWidget>();
             await Showing("My account", "FAQ");
+            await Until(() => !Texts().Contains("LOADING"));
 
             // A page that asks for a password the app doesn't have is cancelled.
             Tap("FAQ");

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
 using Misalio.Core.Models;
@@ -31,7 +32,7 @@ namespace Misalio.Tests.Pages {
 
             Assert.Equal(Email, _session!.Email);
             Assert.Same(_session, sessions.CurrentSession);
-            await Until(() => Find<Label>(page, it => it.Text == "Last step to earn $15.00").IsVisible);
+            await Until(() => Tree(page).OfType<Label>().Any(it => it.Text == "Last step to earn $15.00" && it.IsVisible));
         }
 
         [Fact]
